@@ -182,6 +182,9 @@ public class MapGenerator : MonoBehaviour {
         Random.seed = SegmentSeed(segmentX, segmentZ);
 
         int[,] tempRoadArray = SegmentRoadArrays.GrabRandomSegmentFromSet(segmentX, segmentZ, worldSeed);
+        // The road tiles are saved once per segment, in world cells; a rebuild or a loaded save
+        // already holds them.
+        bool saveRoads = GameManager.GetRoadCoordsInSegment((int)segmentX, (int)segmentZ).Count == 0;
 
         // Then create a 2D array for what's going to be in the world
         for (int i = 0; i < segmentSize; i++) {
@@ -191,6 +194,14 @@ public class MapGenerator : MonoBehaviour {
             for (int j = 0; j < segmentSize; j++) {
                 if (tempRoadArray[i, j] != 0) {
                     worldSet[i][j] = WORLD_SET.ROAD;
+                    if (saveRoads) {
+                        // Road cells on the segment's edge are exits; the others are safe spawns.
+                        bool edge = i == 0 || j == 0 || i == segmentSize - 1 || j == segmentSize - 1;
+                        SaveFile.Instance.roadCoordinates.Add(new RoadCoords {
+                            roadCoords = new Vector2((float)(segmentX * segmentSize) + i, (float)(segmentZ * segmentSize) + j),
+                            segmentIdentifier = new Vector2((float)segmentX, (float)segmentZ),
+                            unlocked = unlocked, exitPoint = edge, safeSpawn = !edge });
+                    }
                 }
             }
         }

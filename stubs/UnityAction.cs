@@ -1,0 +1,9 @@
+// A plain stand-in for the Unity engine's UnityEngine.Events.UnityAction delegates, written for this project.
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+}
