@@ -245,7 +245,7 @@ public class CameraController : MonoBehaviour {
         }
         if (movementDir != Vector3.zero)
         {
-            m_transform.Translate(movementDir * movementSensitivity * Time.deltaTime);
+            m_transform.Translate(movementDir * movementSensitivity * Time.deltaTime, Space.World);
 
             if(m_sendTaskCameraMovement && !m_sentTaskCameraMovement)
             {

@@ -105,8 +105,8 @@ public class MapSegment {
 	public void Lock(Material lockMaterial) {
 		foreach (GameObject child in m_children) {
 			foreach (Renderer childRenderer in child.GetComponentsInChildren<Renderer>(true)) {
-				m_lockedRenderers.Add(new KeyValuePair<Renderer, Material>(childRenderer, childRenderer.material));
-				childRenderer.material = lockMaterial;
+				m_lockedRenderers.Add(new KeyValuePair<Renderer, Material>(childRenderer, childRenderer.sharedMaterial));
+				childRenderer.sharedMaterial = lockMaterial;
 			}
 		}
 	}
@@ -172,7 +172,7 @@ public class MapSegment {
 	void RestoreMaterials() {
 		foreach (KeyValuePair<Renderer, Material> locked in m_lockedRenderers) {
 			if (locked.Key != null) {
-				locked.Key.material = locked.Value;
+				locked.Key.sharedMaterial = locked.Value;
 			}
 		}
 		m_lockedRenderers.Clear();

@@ -10,7 +10,15 @@ namespace UnityEngine
 
 		internal static LogCallback s_logCallback;
 
-		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+		/// <summary>EngineHost.PersistentDataPath; the folder is created if missing, as Unity guarantees it exists.</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				System.IO.Directory.CreateDirectory(EngineHost.PersistentDataPath);
+				return EngineHost.PersistentDataPath;
+			}
+		}
 
 		/// <summary>True from LoadLevelAdditive until the scene is built at the end of the frame.</summary>
 		public static bool isLoadingLevel { get; internal set; }

@@ -18,11 +18,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Write(message, LogType.Log, null); }
-		public static void Log(object message, Object context) { Write(message, LogType.Log, null); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning, null); }
-		public static void LogWarning(object message, Object context) { Write(message, LogType.Warning, null); }
 		public static void LogError(object message) { Write(message, LogType.Error, null); }
-		public static void LogError(object message, Object context) { Write(message, LogType.Error, null); }
 
 		/// <summary>An exception the engine caught (in a script callback or coroutine): "Type: message".</summary>
 		public static void LogException(Exception exception)

@@ -1,6 +1,4 @@
-// The host side of the plain stand-in for the Unity engine, written for this project (not Unity's API):
-// it steps frames, registers scenes, points Resources and persistentDataPath at folders, feeds input
-// and resets the world between tests.
+// The host side of the plain stand-in for the Unity engine (not Unity's API), written for this project.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +7,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	/// <summary>Drives the stand-in engine: the scene's objects, the frame loop, scenes and input.</summary>
+	/// <summary>Drives the stand-in engine: steps frames, registers scenes, points Resources and
+	/// persistentDataPath at folders, feeds input and resets the world between tests.</summary>
 	public static class EngineHost
 	{
 		private static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -154,7 +153,7 @@ namespace UnityEngine
 			set { Input.mousePosition = value; }
 		}
 
-		/// <summary>The touches of the next Step (cleared after it).</summary>
+		/// <summary>The current touches, until set again (SetTouches() lifts every finger).</summary>
 		public static void SetTouches(params Touch[] touches)
 		{
 			Input.s_touches = touches ?? new Touch[0];

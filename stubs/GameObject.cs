@@ -108,7 +108,7 @@ namespace UnityEngine
 		/// <summary>Adding a RectTransform replaces the plain Transform, as in Unity.</summary>
 		private Component ReplaceTransform(Type type)
 		{
-			if (m_transform.GetType() == type)
+			if (type.IsInstanceOfType(m_transform))
 				return m_transform;
 			Transform old = m_transform;
 			Transform t = (Transform)Activator.CreateInstance(type, true);

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>Keys, mouse buttons, touches and axes as fed by EngineHost. Down/up edges last one Step.</summary>
+	/// <summary>Keys, mouse buttons, touches and axes as fed by EngineHost. Down/up edges last one Step;
+	/// touches stay until the host sets others.</summary>
 	public static class Input
 	{
 		private static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
@@ -51,12 +52,12 @@ namespace UnityEngine
 		{
 			s_down.Clear();
 			s_up.Clear();
-			s_touches = new Touch[0];
 		}
 
 		internal static void Reset()
 		{
 			EndFrame();
+			s_touches = new Touch[0];
 			s_held.Clear();
 			s_axes.Clear();
 			mousePosition = Vector3.zero;

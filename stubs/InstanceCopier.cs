@@ -7,8 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	/// <summary>Copies what Unity serializes: public and [SerializeField] fields (every field of the engine's own
-	/// component types) of serializable types; lists, arrays and [Serializable] classes deep; references into the
+	/// <summary>Copies what Unity serializes: public and [SerializeField] fields of serializable types; lists, arrays and [Serializable] classes deep; references into the
 	/// copied hierarchy remapped to the copies. Other fields keep what the new instance's constructor gave them.</summary>
 	internal static class InstanceCopier
 	{
@@ -198,14 +197,13 @@ namespace UnityEngine
 			return fields;
 		}
 
-		/// <summary>Public or [SerializeField] (any field of an engine type), not readonly or [NonSerialized],
+		/// <summary>Public or [SerializeField], not readonly or [NonSerialized],
 		/// of a type Unity serializes.</summary>
 		internal static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
 				return false;
-			bool visible = f.IsPublic || f.IsDefined(typeof(SerializeField), false) || f.DeclaringType.Assembly == typeof(Object).Assembly;
-			return visible && IsSerializableType(f.FieldType, 0);
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType, 0);
 		}
 
 		private static bool IsSerializableType(Type t, int depth)

@@ -99,6 +99,9 @@ public class HudCameraTests
 		SaveFile.Instance.compassState = 2;
 		BuildCity();
 		BuildHud();
+		int mapTask = 0;
+		Messenger<string, bool>.AddListener("TaskCMapCamera", (name, complete) => mapTask++);
+		Messenger.Broadcast("TaskEMapCamera");
 		EngineHost.Step();
 		AssertAngle(45f, Yaw());
 
@@ -113,6 +116,7 @@ public class HudCameraTests
 		Assert.Equal(CAMERA_STATE.LOCAL, m_rig.State);
 		TestWorld.Step(30);
 		Assert.Equal(CAMERA_STATE.MAP, m_rig.State);
+		Assert.Equal(1, mapTask);
 		AssertAngle(0f, Yaw());
 		AssertNear(m_rig.mapView, m_camera.transform.localPosition);
 
@@ -220,10 +224,10 @@ public class HudCameraTests
 	public void TheRigIsKeptInTheUnlockedAreaAndTheSegmentsAroundItAreShown()
 	{
 		BuildCity();
-		m_rig.transform.position = new Vector3(100f, 0f, -100f);
+		m_rig.transform.position = new Vector3(100f, 0f, -95f);
 		EngineHost.Step();
 		// No bounds before the first GameBoundsChanged; segments 5 wide and 3 deep round (10, -10).
-		AssertNear(new Vector3(100f, 0f, -100f), m_rig.transform.position);
+		AssertNear(new Vector3(100f, 0f, -95f), m_rig.transform.position);
 		Assert.Equal(15, m_visible.Count);
 		Assert.Contains(new Vector2(8f, -11f), m_visible);
 		Assert.Contains(new Vector2(12f, -9f), m_visible);
@@ -246,7 +250,7 @@ public class HudCameraTests
 		TutorialTests.BuildTutorial();
 		GameObject.Find("Client").AddComponent<SceneManager>();
 		EngineHost.RegisterScene("Options", () => new GameObject("Options").AddComponent<SceneRoot>());
-		EngineHost.Step();
+		TestWorld.Step(2);
 
 		EngineHost.KeyDown(KeyCode.Escape);
 		TestWorld.Step(4);

@@ -116,7 +116,7 @@ public class TaskTests
 
 	UITaskItem[] Items()
 	{
-		return m_window.taskItemHolder.GetComponentsInChildren<UITaskItem>();
+		return m_window.taskItemHolder.GetComponentsInChildren<UITaskItem>(true);
 	}
 
 	[Fact]
@@ -171,18 +171,15 @@ public class TaskTests
 	}
 
 	[Fact]
-	public void AFailedTaskGivesNoRewardAndClosesForGood()
+	public void ARepeatedCompletionMessageIsIgnored()
 	{
 		BuildScene(3);
 		LoadTasks();
 
-		Report("TaskCMoveCamera", false);
-		Report("TaskCMoveCamera", true);
+		Report("TaskCMoveCamera");
+		Report("TaskCMoveCamera");
 
-		Assert.True(TaskByID(1).failed);
-		Assert.False(TaskByID(1).complete);
-		Assert.Equal(0, ScoreManager.GetScore());
-		// Its followers start all the same.
+		Assert.Equal(5, ScoreManager.GetScore());
 		Assert.Equal(new[] { "TaskRotateCamera" }, Active());
 	}
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 /// <summary>
@@ -49,7 +50,16 @@ public static class TestWorld
 				field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
 			}
 		}
-		type.TypeInitializer?.Invoke(null, null);
+		if (type.TypeInitializer != null)
+		{
+			// Reflection's Invoke does not run a type initializer again on .NET 10 (the fields stay
+			// null); a call emitted in a DynamicMethod does.
+			DynamicMethod rerun = new DynamicMethod("Rerun" + type.Name, null, Type.EmptyTypes, type.Module, true);
+			ILGenerator il = rerun.GetILGenerator();
+			il.Emit(OpCodes.Call, type.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			((Action)rerun.CreateDelegate(typeof(Action)))();
+		}
 	}
 
 	/// <summary>Runs the given number of frames.</summary>
