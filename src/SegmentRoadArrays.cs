@@ -45,14 +45,17 @@ public static class SegmentRoadArrays
 		int outer = SEGMENT_SIZE - 1 - inner;
 		int[,] roads = new int[SEGMENT_SIZE, SEGMENT_SIZE];
 
-		for (int i = 0; i < SEGMENT_SIZE; i++) {
-			for (int j = 0; j < SEGMENT_SIZE; j++) {
+		for (int i = 0; i < SEGMENT_SIZE; i++)
+		{
+			for (int j = 0; j < SEGMENT_SIZE; j++)
+			{
 				bool insideRing = i >= inner && i <= outer && j >= inner && j <= outer;
 				bool alongX = insideRing && (j == inner || j == outer);
 				bool alongZ = insideRing && (i == inner || i == outer);
 
 				if (i == centre || j == centre ||
-				    (layout == 1 && (alongX || alongZ)) || (layout == 2 && alongX) || (layout == 3 && alongZ)) {
+				    (layout == 1 && (alongX || alongZ)) || (layout == 2 && alongX) || (layout == 3 && alongZ))
+				{
 					roads[i, j] = 1;
 				}
 			}

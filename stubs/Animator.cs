@@ -22,7 +22,6 @@ namespace UnityEngine
 
 		public List<State> states = new List<State>();
 
-		private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
 		private string m_State;
 		private float m_StateStart = Time.time;
 
@@ -33,12 +32,9 @@ namespace UnityEngine
 			m_StateStart = Time.time;
 		}
 
-		public void SetBool(string name, bool value) { m_Bools[name] = value; }
-
-		public bool GetBool(string name)
+		/// <summary>The states here change on time alone, so a parameter changes nothing.</summary>
+		public void SetBool(string name, bool value)
 		{
-			bool value;
-			return m_Bools.TryGetValue(name, out value) && value;
 		}
 
 		/// <summary>The current state; normalizedTime is the time in it over its length.</summary>
@@ -54,7 +50,7 @@ namespace UnityEngine
 				s = Find(m_State);
 			}
 			float length = s != null && s.length > 0f ? s.length : 1f;
-			return new AnimatorStateInfo(m_State, length, m_State == null ? 0f : (Time.time - m_StateStart) / length);
+			return new AnimatorStateInfo(m_State, m_State == null ? 0f : (Time.time - m_StateStart) / length);
 		}
 
 		private State Find(string stateName)
@@ -67,17 +63,14 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		private readonly string m_Name;
-		private readonly float m_Length;
 		private readonly float m_NormalizedTime;
 
-		internal AnimatorStateInfo(string name, float length, float normalizedTime)
+		internal AnimatorStateInfo(string name, float normalizedTime)
 		{
 			m_Name = name;
-			m_Length = length;
 			m_NormalizedTime = normalizedTime;
 		}
 
-		public float length { get { return m_Length; } }
 		/// <summary>Time in the state over its length (past 1 once it has run through).</summary>
 		public float normalizedTime { get { return m_NormalizedTime; } }
 

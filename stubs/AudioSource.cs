@@ -7,7 +7,6 @@ namespace UnityEngine
 		[SerializeField] private AudioClip m_Clip;
 		[SerializeField] private float m_Volume = 1f;
 		[SerializeField] private bool m_Loop;
-		[SerializeField] private bool m_Mute;
 		private bool m_Playing;
 		private float m_StartTime;
 
@@ -15,7 +14,6 @@ namespace UnityEngine
 		/// <summary>Volume in [0, 1].</summary>
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 
 		public bool isPlaying
 		{

@@ -16,17 +16,10 @@ namespace UnityEngine
 			m_Extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
 		public Vector3 min { get { return m_Center - m_Extents; } }
 		public Vector3 max { get { return m_Center + m_Extents; } }
-
-		public void SetMinMax(Vector3 min, Vector3 max)
-		{
-			m_Extents = (max - min) * 0.5f;
-			m_Center = min + m_Extents;
-		}
 
 		public bool Contains(Vector3 point)
 		{
@@ -34,12 +27,12 @@ namespace UnityEngine
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
 
-		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-
-		public void Encapsulate(Bounds bounds)
+		/// <summary>Grows the box to take in point.</summary>
+		public void Encapsulate(Vector3 point)
 		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
+			Vector3 lo = Vector3.Min(min, point), hi = Vector3.Max(max, point);
+			m_Extents = (hi - lo) * 0.5f;
+			m_Center = lo + m_Extents;
 		}
 
 		/// <summary>Slab test; distance is 0 when the ray starts inside.</summary>
@@ -68,8 +61,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-
 		/// <summary>The world box around a local box (center, size) under a transform.</summary>
 		internal static Bounds FromLocalBox(Transform t, Vector3 center, Vector3 size)
 		{
@@ -81,7 +72,5 @@ namespace UnityEngine
 			}
 			return result;
 		}
-
-		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
 	}
 }

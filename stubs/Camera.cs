@@ -3,22 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-	/// <summary>A view into the scene: a plain perspective (or orthographic) projection over the Screen.</summary>
+	/// <summary>A view into the scene: a plain perspective projection over the Screen.</summary>
 	public class Camera : Behaviour
 	{
-		[SerializeField] private float m_FieldOfView = 60f;
-		[SerializeField] private bool m_Orthographic;
-		[SerializeField] private float m_OrthographicSize = 5f;
-		[SerializeField] private float m_NearClipPlane = 0.3f;
-		[SerializeField] private float m_FarClipPlane = 1000f;
-
 		/// <summary>Vertical field of view in degrees.</summary>
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-		/// <summary>Half the view's height in world units, when orthographic.</summary>
-		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
+		[SerializeField] private float m_FieldOfView = 60f;
+		[SerializeField] private float m_NearClipPlane = 0.3f;
+
 		public float aspect { get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; } }
 
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
@@ -44,11 +35,6 @@ namespace UnityEngine
 			float nx = Screen.width > 0 ? position.x / Screen.width * 2f - 1f : 0f;
 			float ny = Screen.height > 0 ? position.y / Screen.height * 2f - 1f : 0f;
 			Transform t = transform;
-			if (m_Orthographic)
-			{
-				Vector3 offset = new Vector3(nx * m_OrthographicSize * aspect, ny * m_OrthographicSize, m_NearClipPlane);
-				return new Ray(t.position + t.rotation * offset, t.forward);
-			}
 			float h = (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
 			Vector3 dir = new Vector3(nx * h * aspect, ny * h, 1f);
 			return new Ray(t.position + t.rotation * (dir * m_NearClipPlane), t.rotation * dir);

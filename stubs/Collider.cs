@@ -4,10 +4,8 @@ namespace UnityEngine
 	/// <summary>A shape Physics.Raycast can hit. Without a shape of its own it takes the Renderer's bounds.</summary>
 	public class Collider : Component
 	{
-		[SerializeField] private bool m_Enabled = true;
 		[SerializeField] private bool m_IsTrigger;
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
 		/// <summary>The world-space box around the collider.</summary>

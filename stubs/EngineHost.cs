@@ -209,12 +209,6 @@ namespace UnityEngine
 			s_pendingDestroy.Add(new KeyValuePair<Object, double>(obj, TimeNow + t));
 		}
 
-		internal static void DestroyNow(Object obj)
-		{
-			DestroyObject(obj);
-			RemoveDestroyed();
-		}
-
 		/// <summary>OnDisable then OnDestroy down the hierarchy; the objects then compare equal to null.</summary>
 		private static void DestroyObject(Object obj)
 		{

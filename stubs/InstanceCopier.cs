@@ -14,28 +14,12 @@ namespace UnityEngine
 		private const int MaxDepth = 7;
 		private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
 
-		internal static Object Instantiate(Object original, bool place, Vector3 position, Quaternion rotation)
+		/// <summary>The game instantiates GameObjects (prefabs) only.</summary>
+		internal static GameObject Instantiate(Object original, bool place, Vector3 position, Quaternion rotation)
 		{
 			if (original == null)
 				throw new ArgumentException("The Object you want to instantiate is null.");
-			Component component = original as Component;
-			GameObject go = component != null ? component.gameObject : original as GameObject;
-			if (go == null)
-			{
-				Object clone;
-				if (original is ScriptableObject)
-				{
-					clone = (Object)CreateInstance(original.GetType());
-					CopyFields(original, clone, new Dictionary<Object, Object>(), 0);
-				}
-				else
-				{
-					clone = original.ShallowCopy();
-				}
-				clone.name = original.name + "(Clone)";
-				return clone;
-			}
-
+			GameObject go = (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy;
 			EngineHost.BeginAssets();
@@ -58,7 +42,7 @@ namespace UnityEngine
 			AddToScene(copy);
 			if (copy.activeInHierarchy)
 				copy.PropagateActive(true);
-			return component != null ? map[component] : copy;
+			return copy;
 		}
 
 		private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)

@@ -26,20 +26,9 @@ namespace UnityEngine
 				EngineHost.QueueDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (obj != null)
-				EngineHost.DestroyNow(obj);
-		}
-
-		/// <summary>Scene objects are not unloaded with scenes here, so this only checks its argument.</summary>
+		/// <summary>Scene objects are not unloaded with scenes here, so there is nothing to do.</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return InstanceCopier.Instantiate(original, false, Vector3.zero, Quaternion.identity);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -49,7 +38,7 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)InstanceCopier.Instantiate(original, false, Vector3.zero, Quaternion.identity);
+			return (T)(Object)InstanceCopier.Instantiate(original, false, Vector3.zero, Quaternion.identity);
 		}
 
 		/// <summary>First live component of the type on an active object.</summary>
@@ -109,11 +98,6 @@ namespace UnityEngine
 		private static bool IsNull(Object o)
 		{
 			return ReferenceEquals(o, null) || o.m_destroyed;
-		}
-
-		internal Object ShallowCopy()
-		{
-			return (Object)MemberwiseClone();
 		}
 	}
 }

@@ -1,15 +1,15 @@
 // A plain stand-in for the Unity engine's ParticleSystem, written for this project.
 namespace UnityEngine
 {
-	/// <summary>An effect that is either playing or not; no particles are simulated.</summary>
+	/// <summary>An effect; no particles are simulated or drawn here, so Play and Stop change nothing.</summary>
 	public class ParticleSystem : Component
 	{
-		private bool m_Playing;
+		public void Play()
+		{
+		}
 
-		public bool isPlaying { get { return m_Playing; } }
-
-		public void Play() { m_Playing = true; }
-
-		public void Stop() { m_Playing = false; }
+		public void Stop()
+		{
+		}
 	}
 }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	/// <summary>A rotation; Euler angles use Unity's order (z, then x, then y).</summary>
 	[Serializable]
-	public struct Quaternion : IEquatable<Quaternion>
+	public struct Quaternion
 	{
 		public float x;
 		public float y;
@@ -145,10 +145,6 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		/// <summary>Approximate, as in Unity: the same rotation up to rounding.</summary>
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
 		static Quaternion Normalized(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
@@ -165,9 +161,6 @@ namespace UnityEngine
 			return a >= 360f ? 0f : a + 0f;
 		}
 
-		public bool Equals(Quaternion o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
-		public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
-		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 }

@@ -18,12 +18,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A number in [0, 1], both ends included.</summary>
-		public static float value
-		{
-			get { return (float)(s_random.Next(0x1000001) / (double)0x1000000); }
-		}
-
 		/// <summary>min (included) to max (excluded); min when the range is empty.</summary>
 		public static int Range(int min, int max)
 		{
@@ -37,7 +31,7 @@ namespace UnityEngine
 		/// <summary>min to max, both included.</summary>
 		public static float Range(float min, float max)
 		{
-			return min + (max - min) * value;
+			return min + (max - min) * (float)(s_random.Next(0x1000001) / (double)0x1000000);
 		}
 	}
 }

@@ -4,13 +4,10 @@ namespace UnityEngine
 	/// <summary>Draws its object with a material. There is no mesh: localBounds (a unit cube unless set) is its shape.</summary>
 	public class Renderer : Component
 	{
-		[SerializeField] private bool m_Enabled = true;
 		[SerializeField] private Material m_Material;
 		[SerializeField] private Bounds m_LocalBounds = new Bounds(Vector3.zero, Vector3.one);
 		/// <summary>The copy this renderer made of its material, as Unity's renderer.material does.</summary>
 		private Material m_Instance;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
 		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 

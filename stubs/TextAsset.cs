@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		private readonly string m_text;
 
-		public TextAsset() : this("") { }
-
 		public TextAsset(string text)
 		{
 			m_text = text ?? "";

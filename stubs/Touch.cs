@@ -15,7 +15,6 @@ namespace UnityEngine
 	/// <summary>One finger on the screen, as the host feeds it (EngineHost.SetTouches).</summary>
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }

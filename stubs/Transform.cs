@@ -1,5 +1,4 @@
 // A plain stand-in for the Unity engine's Transform and Space, written for this project.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +11,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Position, rotation and scale of an object, relative to its parent; world values go through the parent chain.</summary>
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal readonly List<Transform> m_children = new List<Transform>();
 		private Transform m_parent;
@@ -56,12 +55,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_localRotation.eulerAngles; }
-			set { m_localRotation = Quaternion.Euler(value); }
-		}
-
 		/// <summary>World scale, ignoring rotation between the levels.</summary>
 		internal Vector3 lossyScale
 		{
@@ -69,7 +62,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 point)
@@ -95,11 +87,6 @@ namespace UnityEngine
 		{
 			get { return m_parent; }
 			set { SetParent(value, true); }
-		}
-
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
 		}
 
 		/// <summary>Re-parents; with worldPositionStays the local values are recomputed so the world ones stay.
@@ -161,12 +148,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return m_children[index];
-		}
-
-		/// <summary>The children, as they are when the loop starts.</summary>
-		public IEnumerator GetEnumerator()
-		{
-			return m_children.ToArray().GetEnumerator();
 		}
 
 		/// <summary>A RectTransform taking the place of this transform: same values, parent and children.</summary>

@@ -14,8 +14,6 @@ namespace UnityEngine.EventSystems
 
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_Selected = selected; }
 
-		public void SetSelectedGameObject(GameObject selected) { m_Selected = selected; }
-
 		/// <summary>There is no UI layout here, so nothing is ever under the pointer: results end empty.</summary>
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{

@@ -3,19 +3,16 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	/// <summary>A text box; a click focuses it.</summary>
+	/// <summary>A text box. Nothing is typed into it here: the host sets its text.</summary>
 	public class InputField : Selectable
 	{
 		[SerializeField] private string m_Text = "";
-		private bool m_Focused;
 
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		public bool isFocused { get { return m_Focused; } }
 
-		public void ActivateInputField() { m_Focused = true; }
-
-		public void DeactivateInputField() { m_Focused = false; }
-
-		public void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
+		/// <summary>A click would focus the box for typing; with no keyboard here it changes nothing.</summary>
+		public void OnPointerClick(PointerEventData eventData)
+		{
+		}
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 		private TextGenerator m_Generator;
 
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 
 		public TextGenerator cachedTextGenerator
 		{

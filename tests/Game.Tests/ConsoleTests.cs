@@ -20,17 +20,24 @@ public class ConsoleTests
 	{
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 		GameObject root = Wire.Inactive("DebugLogging");
-		m_console = root.AddComponent<UILogging>();
-		m_console.logButton = Wire.Child<Image>(root, "LogButton").gameObject;
-		m_console.warningButton = Wire.Child<Image>(root, "WarningButton").gameObject;
-		m_console.errorButton = Wire.Child<Image>(root, "ErrorButton").gameObject;
-		m_console.openButton = Wire.Child(root, "OpenButton");
-		m_console.openButtonText = Wire.Child<Text>(m_console.openButton, "Text");
-		m_console.fpsText = Wire.Child<Text>(root, "Fps");
-		m_console.loggingItem = Wire.Child(root, "LoggingItem", false);
-		m_console.logText = Wire.Child<Text>(m_console.loggingItem, "LogText");
-		m_console.inputField = Wire.Child<InputField>(m_console.loggingItem, "Input");
+		m_console = Console(root);
 		root.SetActive(true);
+	}
+
+	/// <summary>The console's parts on the (inactive) DebugLogging root.</summary>
+	internal static UILogging Console(GameObject root)
+	{
+		UILogging console = root.AddComponent<UILogging>();
+		console.logButton = Wire.Child<Image>(root, "LogButton").gameObject;
+		console.warningButton = Wire.Child<Image>(root, "WarningButton").gameObject;
+		console.errorButton = Wire.Child<Image>(root, "ErrorButton").gameObject;
+		console.openButton = Wire.Child(root, "OpenButton");
+		console.openButtonText = Wire.Child<Text>(console.openButton, "Text");
+		console.fpsText = Wire.Child<Text>(root, "Fps");
+		console.loggingItem = Wire.Child(root, "LoggingItem", false);
+		console.logText = Wire.Child<Text>(console.loggingItem, "LogText");
+		console.inputField = Wire.Child<InputField>(console.loggingItem, "Input");
+		return console;
 	}
 
 	/// <summary>The main scene's entity side: names, pool, unlock manager and entity controller, on two road tiles.</summary>

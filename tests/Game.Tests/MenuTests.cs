@@ -67,7 +67,7 @@ public class MenuTests
 	}
 
 	/// <summary>The Messaging scene's content: the manager with its in-game and out-of-game dialogs.</summary>
-	static GlobalMessageManager Messaging()
+	internal static GlobalMessageManager Messaging()
 	{
 		GameObject root = new GameObject("Messaging");
 		root.SetActive(false);

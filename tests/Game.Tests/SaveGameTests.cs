@@ -40,8 +40,8 @@ public class SaveGameTests
 		return Enumerable.Range(0, count).Select(i => Prefab(name + i)).ToArray();
 	}
 
-	/// <summary>The Main scene: map with its prefabs, cats, segment manager and view, the camera rig.</summary>
-	static void BuildMain()
+	/// <summary>The Main scene: map with its prefabs, cats, segment manager and view, the camera rig; wire adds more parts.</summary>
+	internal static void BuildMain(Action<GameObject> wire = null)
 	{
 		GameObject main = Wire.Inactive("Main");
 		main.AddComponent<MainScene>();
@@ -89,11 +89,12 @@ public class SaveGameTests
 		controller.movementSensitivity = 2f;
 		controller.cameraOffset = Wire.Child(rig, "Offset").transform;
 		rig.transform.position = new Vector3(7.5f, 0f, 7.5f);
+		if (wire != null) wire(main);
 		main.SetActive(true);
 	}
 
-	/// <summary>The Hud scene: tasks, score, notifications and the HUD with its compass.</summary>
-	static void BuildHud()
+	/// <summary>The Hud scene: tasks, score, notifications and the HUD with its compass; wire adds more parts.</summary>
+	internal static void BuildHud(Action<GameObject, UIHud> wire = null)
 	{
 		GameObject root = Wire.Inactive("Hud");
 		root.AddComponent<HudScene>();
@@ -120,6 +121,7 @@ public class SaveGameTests
 		Wire.Child<Canvas>(hud.gameObject, "Canvas");
 		hud.compass = Wire.Child<RectTransform>(hud.gameObject, "Compass").gameObject;
 		hud.notificationComponent = notes;
+		if (wire != null) wire(root, hud);
 		CatCity.Fill(hud);
 		hud.autoSaveIcon.SetActive(false);
 		root.SetActive(true);
@@ -129,8 +131,8 @@ public class SaveGameTests
 	/// window and the parts that wait for a task (what the test does not build).</summary>
 	void StartGame()
 	{
-		EngineHost.RegisterScene("Main", BuildMain);
-		EngineHost.RegisterScene("Hud", BuildHud);
+		EngineHost.RegisterScene("Main", () => BuildMain());
+		EngineHost.RegisterScene("Hud", () => BuildHud());
 		GameObject client = new GameObject("Client");
 		client.AddComponent<GameVersionUtility>();
 		client.AddComponent<SceneManager>();

@@ -50,7 +50,13 @@ public class TaskTests
 		m_manager.allTasks = (TaskHolder)Resources.Load("TaskHolder");
 		m_manager.maxConcurrentTasks = slots;
 		managerObject.SetActive(true);
+		m_window = BuildWindow();
+		TestWorld.Step();
+	}
 
+	/// <summary>The task window with its item prefab, as the Hud scene holds it (inactive while parent is).</summary>
+	internal static UITaskWindow BuildWindow(Transform parent = null)
+	{
 		GameObject item = new GameObject("TaskItem");
 		item.AddComponent<RectTransform>();
 		UITaskItem itemUI = item.AddComponent<UITaskItem>();
@@ -63,8 +69,8 @@ public class TaskTests
 
 		GameObject root = new GameObject("UITaskWindow");
 		root.SetActive(false);
-		m_window = root.AddComponent<UITaskWindow>();
-		UITaskWindow w = m_window;
+		root.transform.SetParent(parent, false);
+		UITaskWindow w = root.AddComponent<UITaskWindow>();
 		w.taskWindow = Child("Window", root.transform);
 		w.taskWindow.SetActive(false);
 		w.windowTaskItems = Child("Items", w.taskWindow.transform);
@@ -90,7 +96,7 @@ public class TaskTests
 		w.taskItemPrefab = item;
 		w.taskWindowNotificationOnTime = 1f;
 		root.SetActive(true);
-		TestWorld.Step();
+		return w;
 	}
 
 	/// <summary>What GameManager does once the Main and Hud scenes are up.</summary>

@@ -12,9 +12,10 @@ public class TutorialTests
 	}
 
 	/// <summary>The tutorial window as the Hud scene holds it, with three pages.</summary>
-	internal static UITutorial BuildTutorial()
+	internal static UITutorial BuildTutorial(Transform parent = null)
 	{
 		GameObject root = Wire.Inactive("UITutorialInfo");
+		root.transform.SetParent(parent, false);
 		UITutorial tutorial = root.AddComponent<UITutorial>();
 		root.AddComponent<Animator>();
 		tutorial.dimmer = Wire.Child(root, "Dimmer", false);
