@@ -3,14 +3,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	/// <summary>A text box. Nothing is typed into it here: the host sets its text.</summary>
+	/// <summary>A text box. No typing reaches it here: its text is set in code.</summary>
 	public class InputField : Selectable
 	{
 		[SerializeField] private string m_Text = "";
 
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 
-		/// <summary>A click would focus the box for typing; with no keyboard here it changes nothing.</summary>
+		/// <summary>In Unity a click focuses the box for typing; with no typing here it changes nothing.</summary>
 		public void OnPointerClick(PointerEventData eventData)
 		{
 		}
