@@ -16,47 +16,35 @@ public class NotificationTests
 		L10n.Init("en");
 	}
 
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	static Text Label(string name, Transform parent)
-	{
-		return Child(name, parent).AddComponent<Text>();
-	}
-
 	/// <summary>The notification window as the Hud scene holds it; it is enabled at once.</summary>
 	UINotifications Build(int maxNotifications)
 	{
 		GameObject item = new GameObject("NotificationItem");
 		item.AddComponent<RectTransform>();
-		item.AddComponent<UINotificationItem>().notificationText = Label("Text", item.transform);
+		item.AddComponent<UINotificationItem>().notificationText = Wire.Child<Text>(item, "Text");
 		item.GetComponent<UINotificationItem>().notificationText.text = "(row)";
 		EngineHost.MakePrefab(item);
 
 		GameObject root = new GameObject("UINotifications");
 		root.SetActive(false);
 		UINotifications n = root.AddComponent<UINotifications>();
-		n.notificationWindow = Child("Window", root.transform);
+		n.notificationWindow = Wire.Child(root, "Window");
 		n.notificationWindow.SetActive(false);
-		n.windowNotificationItems = Child("Items", n.notificationWindow.transform);
-		n.windowNotificationDesc = Child("Description", n.notificationWindow.transform);
+		n.windowNotificationItems = Wire.Child(n.notificationWindow, "Items");
+		n.windowNotificationDesc = Wire.Child(n.notificationWindow, "Description");
 		n.windowNotificationDesc.SetActive(false);
 		GameObject holder = new GameObject("Holder");
 		holder.AddComponent<RectTransform>();
 		holder.transform.SetParent(n.windowNotificationItems.transform, false);
 		n.notificationItemHolder = holder;
 		n.notificationPrefab = item;
-		n.notificationDescriptionText = Label("DescTitle", n.windowNotificationDesc.transform);
-		n.notificationDescrioptionDesc = Label("DescText", n.windowNotificationDesc.transform);
-		n.notificationButtonText = Label("Number", Child("Badge", root.transform).transform);
-		n.notificationTitle = Label("Title", root.transform).gameObject;
-		n.notificationBackButton = Label("Back", root.transform).gameObject;
-		n.notificationDescHeaderTitle = Label("Header", n.windowNotificationDesc.transform).gameObject;
-		n.notificationDescTitle = Label("Subtitle", n.windowNotificationDesc.transform).gameObject;
+		n.notificationDescriptionText = Wire.Child<Text>(n.windowNotificationDesc, "DescTitle");
+		n.notificationDescrioptionDesc = Wire.Child<Text>(n.windowNotificationDesc, "DescText");
+		n.notificationButtonText = Wire.Child<Text>(Wire.Child(root, "Badge"), "Number");
+		n.notificationTitle = Wire.Child<Text>(root, "Title").gameObject;
+		n.notificationBackButton = Wire.Child<Text>(root, "Back").gameObject;
+		n.notificationDescHeaderTitle = Wire.Child<Text>(n.windowNotificationDesc, "Header").gameObject;
+		n.notificationDescTitle = Wire.Child<Text>(n.windowNotificationDesc, "Subtitle").gameObject;
 		n.maxNotifications = maxNotifications;
 		n.notificationHolder = (NormalNotificationHolder)Resources.Load("NormalNotificationHolder");
 		root.SetActive(true);

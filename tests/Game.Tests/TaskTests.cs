@@ -29,18 +29,6 @@ public class TaskTests
 		}
 	}
 
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	static Text Label(string name, Transform parent)
-	{
-		return Child(name, parent).AddComponent<Text>();
-	}
-
 	/// <summary>The task manager and the task window as the Main and Hud scenes hold them.</summary>
 	void BuildScene(int slots)
 	{
@@ -60,9 +48,9 @@ public class TaskTests
 		GameObject item = new GameObject("TaskItem");
 		item.AddComponent<RectTransform>();
 		UITaskItem itemUI = item.AddComponent<UITaskItem>();
-		itemUI.taskName = Label("Name", item.transform);
-		itemUI.tickObject = Child("Tick", item.transform);
-		itemUI.crossObject = Child("Cross", item.transform);
+		itemUI.taskName = Wire.Child<Text>(item, "Name");
+		itemUI.tickObject = Wire.Child(item, "Tick");
+		itemUI.crossObject = Wire.Child(item, "Cross");
 		itemUI.tickObject.SetActive(false);
 		itemUI.crossObject.SetActive(false);
 		EngineHost.MakePrefab(item);
@@ -71,24 +59,24 @@ public class TaskTests
 		root.SetActive(false);
 		root.transform.SetParent(parent, false);
 		UITaskWindow w = root.AddComponent<UITaskWindow>();
-		w.taskWindow = Child("Window", root.transform);
+		w.taskWindow = Wire.Child(root, "Window");
 		w.taskWindow.SetActive(false);
-		w.windowTaskItems = Child("Items", w.taskWindow.transform);
-		w.windowTaskDesc = Child("Description", w.taskWindow.transform);
-		Transform desc = w.windowTaskDesc.transform;
-		w.taskDescName = Label("Name", desc);
-		w.taskDescDesc = Label("Text", desc);
-		w.taskRewardDesc = Label("Reward", desc);
-		w.taskDescTick = Child("Tick", desc);
-		w.taskDescCross = Child("Cross", desc);
-		w.taskImage = Child("Image", desc).AddComponent<Image>();
-		w.taskActiveNumber = Label("Number", Child("Badge", root.transform).transform);
-		w.closeButtonText = Label("ClosedButton", root.transform);
-		w.tasksTitle = Label("Title", root.transform).gameObject;
-		w.activeSubtitle = Label("Active", root.transform).gameObject;
-		w.closedSubtitle = Label("Closed", root.transform).gameObject;
-		w.backButton = Child("Back", root.transform);
-		Label("BackLabel", w.backButton.transform);
+		w.windowTaskItems = Wire.Child(w.taskWindow, "Items");
+		w.windowTaskDesc = Wire.Child(w.taskWindow, "Description");
+		GameObject desc = w.windowTaskDesc;
+		w.taskDescName = Wire.Child<Text>(desc, "Name");
+		w.taskDescDesc = Wire.Child<Text>(desc, "Text");
+		w.taskRewardDesc = Wire.Child<Text>(desc, "Reward");
+		w.taskDescTick = Wire.Child(desc, "Tick");
+		w.taskDescCross = Wire.Child(desc, "Cross");
+		w.taskImage = Wire.Child<Image>(desc, "Image");
+		w.taskActiveNumber = Wire.Child<Text>(Wire.Child(root, "Badge"), "Number");
+		w.closeButtonText = Wire.Child<Text>(root, "ClosedButton");
+		w.tasksTitle = Wire.Child<Text>(root, "Title").gameObject;
+		w.activeSubtitle = Wire.Child<Text>(root, "Active").gameObject;
+		w.closedSubtitle = Wire.Child<Text>(root, "Closed").gameObject;
+		w.backButton = Wire.Child(root, "Back");
+		Wire.Child<Text>(w.backButton, "BackLabel");
 		GameObject holder = new GameObject("Holder");
 		holder.AddComponent<RectTransform>();
 		holder.transform.SetParent(w.windowTaskItems.transform, false);
@@ -195,12 +183,12 @@ public class TaskTests
 		SegmentUnlockManager unlocks = new GameObject("SegmentUnlockManager").AddComponent<SegmentUnlockManager>();
 		GameObject dialogObject = new GameObject("InGameMessage");
 		UIGloabalMessaging dialog = dialogObject.AddComponent<UIGloabalMessaging>();
-		dialog.titleText = Label("Title", dialogObject.transform);
-		dialog.messageText = Label("Message", dialogObject.transform);
-		dialog.positiveButton = Child("Positive", dialogObject.transform);
-		dialog.positiveButtonText = Label("Label", dialog.positiveButton.transform);
-		dialog.negativeButton = Child("Negative", dialogObject.transform);
-		dialog.negativeButtonText = Label("Label", dialog.negativeButton.transform);
+		dialog.titleText = Wire.Child<Text>(dialogObject, "Title");
+		dialog.messageText = Wire.Child<Text>(dialogObject, "Message");
+		dialog.positiveButton = Wire.Child(dialogObject, "Positive");
+		dialog.positiveButtonText = Wire.Child<Text>(dialog.positiveButton, "Label");
+		dialog.negativeButton = Wire.Child(dialogObject, "Negative");
+		dialog.negativeButtonText = Wire.Child<Text>(dialog.negativeButton, "Label");
 		dialogObject.SetActive(false);
 		GameObject messages = new GameObject("GlobalMessageManager");
 		messages.SetActive(false);
