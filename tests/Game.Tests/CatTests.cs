@@ -263,6 +263,21 @@ static class CatCity
 		Tile(3, 4).hasMating = true;
 	}
 
+	/// <summary>The notification window as the Hud scene holds it: its row prefab, the shipped
+	/// notification list, the cap and the badge.</summary>
+	internal static void WireNotifications(UINotifications notes, int maxNotifications)
+	{
+		GameObject row = new GameObject("NotificationItem");
+		row.AddComponent<RectTransform>();
+		row.AddComponent<UINotificationItem>().notificationText = row.AddComponent<Text>();
+		EngineHost.MakePrefab(row);
+		notes.notificationPrefab = row;
+		notes.notificationHolder = (NormalNotificationHolder)Resources.Load("NormalNotificationHolder");
+		notes.maxNotifications = maxNotifications;
+		notes.notificationButtonText = Wire.Child<Text>(Wire.Child(notes.gameObject, "Badge"), "Number");
+		Fill(notes);
+	}
+
 	/// <summary>Gives every unset public object field of c a child: a GameObject (with a Text, as labels
 	/// are read through GetComponent) or a component of the field's type.</summary>
 	public static void Fill(Component c)
@@ -335,16 +350,7 @@ static class CatCity
 
 		GameObject notes = Inactive("UINotifications");
 		Notes = notes.AddComponent<UINotifications>();
-		GameObject row = new GameObject("NotificationItem");
-		row.AddComponent<RectTransform>();
-		row.AddComponent<UINotificationItem>().notificationText = row.AddComponent<Text>();
-		EngineHost.MakePrefab(row);
-		Notes.notificationPrefab = row;
-		Notes.notificationHolder = (NormalNotificationHolder)Resources.Load("NormalNotificationHolder");
-		Notes.maxNotifications = 50;
-		Notes.notificationButtonText = new GameObject("Number").AddComponent<Text>();
-		Notes.notificationButtonText.transform.SetParent(Inactive("Badge", notes.transform).transform, false);
-		Fill(Notes);
+		WireNotifications(Notes, 50);
 		notes.SetActive(true);
 
 		GameObject catWindow = Inactive("UICatWindow");

@@ -75,14 +75,20 @@ public class MapTests
 		m_map.rooftopItems = Prefabs("Rooftop", 2, height: 0.5f);
 		m_map.barricades = Prefabs("Barricade", 1);
 		m_map.clouds = Prefabs("Cloud", 1);
+		m_map.UISegmentUnlockPrefab = UnlockWidget();
+		main.SetActive(true);
+		TestWorld.Step();
+	}
+
+	/// <summary>The segment unlock widget prefab the map places on locked segments.</summary>
+	internal static GameObject UnlockWidget()
+	{
 		GameObject widget = new GameObject("UISegmentUnlockItem");
 		UISegmentUnlockItem item = widget.AddComponent<UISegmentUnlockItem>();
 		item.lockedImage = Wire.Child(widget, "Locked");
 		item.unlockedImage = Wire.Child(widget, "Unlocked", false);
 		EngineHost.MakePrefab(widget);
-		m_map.UISegmentUnlockPrefab = widget;
-		main.SetActive(true);
-		TestWorld.Step();
+		return widget;
 	}
 
 	/// <summary>BuildMain plus what an unlock reaches: the in-game dialog, the cats with their notification

@@ -66,12 +66,7 @@ public class SaveGameTests
 		map.rooftopItems = Set("Rooftop", 2);
 		map.barricades = Set("Barricade");
 		map.clouds = Set("Cloud");
-		GameObject widget = new GameObject("UISegmentUnlockItem");
-		UISegmentUnlockItem item = widget.AddComponent<UISegmentUnlockItem>();
-		item.lockedImage = Wire.Child(widget, "Locked");
-		item.unlockedImage = Wire.Child(widget, "Unlocked", false);
-		EngineHost.MakePrefab(widget);
-		map.UISegmentUnlockPrefab = widget;
+		map.UISegmentUnlockPrefab = MapTests.UnlockWidget();
 
 		EntityController cats = main.AddComponent<EntityController>();
 		cats.catMaterialPool = Enumerable.Range(0, 7).Select(i => new Material { name = "Cat" + i }).ToArray();
@@ -106,15 +101,7 @@ public class SaveGameTests
 		CatCity.Fill(score.scoreUIComponent);
 
 		UINotifications notes = Wire.Child<UINotifications>(root, "UINotifications");
-		GameObject row = new GameObject("NotificationItem");
-		row.AddComponent<RectTransform>();
-		row.AddComponent<UINotificationItem>().notificationText = row.AddComponent<Text>();
-		EngineHost.MakePrefab(row);
-		notes.notificationPrefab = row;
-		notes.notificationHolder = (NormalNotificationHolder)Resources.Load("NormalNotificationHolder");
-		notes.maxNotifications = 10;
-		notes.notificationButtonText = Wire.Child<Text>(Wire.Child(notes.gameObject, "Badge"), "Number");
-		CatCity.Fill(notes);
+		CatCity.WireNotifications(notes, 10);
 		notes.windowNotificationDesc.SetActive(false);
 
 		UIHud hud = Wire.Child<UIHud>(root, "UIHud");
