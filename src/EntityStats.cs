@@ -381,6 +381,16 @@ public class EntityStats : MonoBehaviour
 		m_totalMaxFullnessDonePercent = baseMaxFullnessDonePercent;
 		m_totalMinFullnessActionPercent = baseMinFullnessActionPercent;
 		
+		// A cat taken back from the pool keeps what its leaving set: its tag and kitten scale start
+		// again as the prefab has them.
+		gameObject.tag = "Selectable";
+		if (isKitten)
+		{
+			isKitten = false;
+			gameObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			model.transform.localPosition = new Vector3(0.0f, -0.18f, 0.0f);
+		}
+		
 		if (isEnemyCat)
 		{
 			this.isEnemyCat = true;
@@ -607,6 +617,12 @@ public class EntityStats : MonoBehaviour
 	{
 		//Get a link to the entity behaviour
 		m_entityBehaviour = GetComponent<EntityBehaviour>();
+		// A pooled cat left DEAD at the exit, perhaps as an enemy: it starts again with this spawn's
+		// flags, wandering, and its AI plans a new path.
+		this.isEnemyCat = isEnemyCat;
+		this.isEnemy = isEnemy;
+		m_entityBehaviour.entityStatActions.Clear();
+		m_entityBehaviour.CatUserAction(ENTITY_STATE.WANDER);
 
 		//Set the cat's personality depeneding on highest stat
 		if(m_baseAggressiveStat >= m_baseLoverStat && m_baseAggressiveStat >= m_baseGreedyStat && m_baseAggressiveStat >= m_baseLazyStat)

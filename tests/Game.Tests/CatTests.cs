@@ -224,6 +224,20 @@ public class CatTests
 		Assert.False(cat.activeSelf);
 		Assert.True(CatCity.Dialog.gameObject.activeSelf);
 		Assert.Equal(L10n.Get(L10n.LocaleSection.GlobalMessages, "GameOverTitle"), CatCity.Dialog.titleText.text);
+
+		// The pool hands the cat that left to the next spawn, which starts as a new cat: selectable and
+		// on its way; a kitten that left comes back at full size.
+		Assert.Same(cat, CatCity.Spawn());
+		Assert.Equal("Selectable", cat.tag);
+		Vector3 from = cat.transform.position;
+		Assert.True(CatCity.Until(() => cat.transform.position != from, 20));
+		Assert.Equal(ENTITY_STATE.WANDER, cat.State());
+		GameObject kitten = CatCity.Load(1f, 4f, kitten: true, growth: 100f);
+		kitten.Of<EntityBehaviour>().EntityDead();
+		Assert.True(CatCity.Until(() => !kitten.activeSelf, 100));
+		Assert.Same(kitten, CatCity.Spawn(ENTITY_SPAWN_TYPE.ENEMYCAT));
+		Assert.Equal("Enemy", kitten.tag);
+		Assert.Equal(Vector3.one, kitten.transform.localScale);
 	}
 }
 
