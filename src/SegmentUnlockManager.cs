@@ -104,6 +104,10 @@ public class SegmentUnlockManager : MonoBehaviour {
         int currentTiersUnlocked = SaveFile.Instance.tiersUnlocked + 1;
 
 
+        //with no unlocks to go nothing is offered, as in SegmentActivated
+        if (m_segmentsToUnlock <= 0)
+            return;
+
         //loop through segments, & check whether they can be unlocked
         foreach (UISegmentUnlockItem item in m_segmentUnlockUIItems)
         {

@@ -140,6 +140,8 @@ public class WholeGameTests
 		}
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(InputContext.GAME, InputManager.GetCurrentContext());
+		// A new city has no unlock token, so no segment is offered.
+		Assert.DoesNotContain(SegmentUnlockManager.Get().m_segmentUnlockUIItems, w => w.unlockedImage.activeSelf);
 
 		// The first task is under way; a drag on the city pans the camera and completes it.
 		Assert.True(Task("TaskMoveCamera").inProgress);
