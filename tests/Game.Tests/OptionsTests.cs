@@ -66,6 +66,11 @@ public class OptionsTests
 		ui.titleText = Control<Text>("Title", t);
 		ui.localeName = Control<Text>("Locale", t);
 		ui.cityName = Control<Text>("City", t).GetComponent<Text>();
+		// The scene connects the volume controls' onValueChanged to the live volume handlers.
+		ui.masterSlider.GetComponent<Slider>().onValueChanged.AddListener(v => ui.AlterMasterVolume());
+		ui.bgmSlider.GetComponent<Slider>().onValueChanged.AddListener(v => ui.AlterBGM());
+		ui.sfxSlider.GetComponent<Slider>().onValueChanged.AddListener(v => ui.AlterSFX());
+		ui.muteCheckbox.GetComponent<Toggle>().onValueChanged.AddListener(on => ui.ToggleMute());
 		root.SetActive(true);
 		return ui;
 	}
@@ -132,10 +137,14 @@ public class OptionsTests
 
 		m_ui.PreviousLocale();
 		Assert.Equal("Български", m_ui.localeName.GetComponent<Text>().text);
-		m_ui.masterSlider.GetComponent<Slider>().value = 0.2f;
+		m_ui.masterSlider.GetComponent<Slider>().value = 0.5f;
+		m_ui.bgmSlider.GetComponent<Slider>().value = 0.2f;
 		m_ui.invertXCheckbox.GetComponent<Toggle>().isOn = true;
+		Assert.Equal(0.1f, Volume(TRACK_TYPE.BGM), 4);
 
 		m_ui.CloseOptionsMenu();
+
+		Assert.Equal(1f, Volume(TRACK_TYPE.BGM));
 
 		Assert.Equal("en", L10n.GetLocaleCode());
 		Assert.Equal("Options", m_ui.titleText.GetComponent<Text>().text);
