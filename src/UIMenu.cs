@@ -130,9 +130,9 @@ public class UIMenu : UICore
             }
         } while (i < lastLine && !linesMaxed);
 
-        // The More button is hidden when the lines after startIndex number fewer than MAX_LINES.
-        // An empty label hides it.
-        if (startIndex + MAX_LINES > m_patchNoteLines.Length)
+        // The More button is hidden once i has passed the last line, so a page cut short by
+        // wrapping still leads to the rest. An empty label hides it.
+        if (i >= m_patchNoteLines.Length)
         {
             moreButton = string.Empty;
         }
@@ -143,7 +143,7 @@ public class UIMenu : UICore
             L10n.Get(L10n.LocaleSection.GlobalMessages, "ThanksButton"),
             moreButton,
             null,
-            () => { if (startIndex + MAX_LINES <= m_patchNoteLines.Length) ShowMorePatchNotes(i); }
+            () => { if (i < m_patchNoteLines.Length) ShowMorePatchNotes(i); }
         );
     }
 

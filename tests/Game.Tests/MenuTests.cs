@@ -216,13 +216,18 @@ public class MenuTests
 		OutGame.PositiveButton();
 		Assert.False(OutGame.gameObject.activeSelf);
 
-		// In a narrow dialog the wrapped lines fill the page sooner, and More goes on from there.
-		OutGame.messageText.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(180f, 300f);
+		// In a narrow dialog the wrapped lines fill the page sooner, and More goes on from there to
+		// the last line.
+		OutGame.messageText.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(150f, 300f);
 		menu.PatchNotes();
-		string first = OutGame.messageText.text;
-		Assert.True(first.Length < string.Concat(lines.Take(5).Select(l => l + "\n")).Length);
-		OutGame.NegativeButton();
-		Assert.Equal(lines[first.Split('\n').Length - 1], OutGame.messageText.text.Split('\n')[0]);
+		string shown = OutGame.messageText.text;
+		Assert.True(shown.Length < string.Concat(lines.Take(5).Select(l => l + "\n")).Length);
+		for (int page = 0; page < lines.Length && OutGame.negativeButton.activeSelf; page++)
+		{
+			OutGame.NegativeButton();
+			shown += OutGame.messageText.text;
+		}
+		Assert.Equal(string.Concat(lines.Select(l => l + "\n")), shown);
 	}
 
 	[Fact]
