@@ -337,6 +337,10 @@ public class UILogging : MonoBehaviour
 						ScoreManager.UpdateScore(ScoringEvents.ADD_SCORE, 1);
 					break;
 
+				case "spend score":
+					ScoreManager.SpendScore(1);
+					break;
+
 				case "delete save":
 					SaveFile.Delete();
 					LogCommandOutcome("Save deleted");

@@ -96,6 +96,9 @@ public class ConsoleTests
 		Assert.Equal("", m_console.inputField.text);
 		Assert.Contains("<color=white>cats fed</color>", m_console.logText.text);
 		Assert.Contains("<color=grey>add score/3</color>", m_console.logText.text);
+		Type("spend score");
+		Assert.Equal(2, ScoreManager.GetSpendableScore());
+		Assert.DoesNotContain("not a command", m_console.logText.text);
 		Assert.DoesNotContain("low food", m_console.logText.text);
 
 		EngineHost.KeyDown(KeyCode.Tab);
