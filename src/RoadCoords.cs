@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 /// <summary>
 /// One road tile, kept in the save: its world cell, its segment, and what the tile offers cats.
 /// gCost, hCost and parent are scratch values of the A* search in AIController; parent is not
-/// saved or copied.
+/// saved or copied, and neither is catsOntile.
 /// </summary>
 [System.Serializable]
 public class RoadCoords
@@ -21,6 +21,9 @@ public class RoadCoords
 	public bool hasMating;
 
 	public int catsAllowed;
+	// Not saved: a cat put back from the save holds no seek target on its tile, so a saved count
+	// would never be released and would keep the tile blocked.
+	[XmlIgnore]
 	public int catsOntile;
 
 	public int gCost;

@@ -199,6 +199,8 @@ public class SaveGameTests
 		GameManager.ExitGame();
 		Assert.True(Until(() => !SceneManager.IsSceneOpen(SCENES.Main)));
 		byte[] file = File.ReadAllBytes(SavePath);
+		// Cats on a tile are not saved: a cat put back holds no tile, so a saved count would block it.
+		Assert.DoesNotContain("catsOntile", System.Text.Encoding.UTF8.GetString(file));
 
 		TestWorld.Reset();
 		L10n.Init("en");
