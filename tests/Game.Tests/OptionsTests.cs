@@ -106,7 +106,6 @@ public class OptionsTests
 
 		m_ui.NextLocale();
 		m_ui.masterSlider.GetComponent<Slider>().value = 0.5f;
-		m_ui.AlterMasterVolume();
 		m_ui.sensitivitySlider.GetComponent<Slider>().value = 8f;
 		m_ui.enableShadowsCheckbox.GetComponent<Toggle>().isOn = true;
 		Assert.Equal("设置", m_ui.titleText.GetComponent<Text>().text);
@@ -164,15 +163,12 @@ public class OptionsTests
 		TestWorld.Step();
 
 		m_ui.bgmSlider.GetComponent<Slider>().value = 0.5f;
-		m_ui.AlterBGM();
 		m_ui.sfxSlider.GetComponent<Slider>().value = 0.25f;
-		m_ui.AlterSFX();
 		Assert.Equal(0.5f, Volume(TRACK_TYPE.BGM));
 		Assert.Equal(0.25f, Volume(TRACK_TYPE.AFX));
 		Assert.Equal(0.25f, Volume(TRACK_TYPE.SFX));
 
 		m_ui.muteCheckbox.GetComponent<Toggle>().isOn = true;
-		m_ui.ToggleMute();
 		Assert.Equal(0f, Volume(TRACK_TYPE.BGM));
 		Assert.Equal(0f, Volume(TRACK_TYPE.SFX));
 	}
