@@ -86,6 +86,7 @@ public class OptionsFile {
 			SetDefaultValues();
 		}
 		SetGameQuality();
+		s_prevInstance = (OptionsFile)s_instance.MemberwiseClone();
 	}
 	
 	public void Save(){
@@ -97,6 +98,7 @@ public class OptionsFile {
 		highScore = ScoreManager.GetHighScore();
 		WriteOptions(stream, Instance);
 		stream.Close();
+		s_prevInstance = (OptionsFile)Instance.MemberwiseClone();
 		Debug.Log("[OptionsFile.cs] Options saved successfully!");
 	}
 	
@@ -151,20 +153,21 @@ public class OptionsFile {
 			QualitySettings.SetQualityLevel(2);
 	}
 	
+	/// <summary>
+	/// Returns to a copy of the options as last loaded or saved, dropping later edits.
+	/// </summary>
 	public static void Revert(){
-		s_instance = s_prevInstance;
+		s_instance = (OptionsFile)s_prevInstance?.MemberwiseClone();
 	}
 	
 	/// <summary>
-	/// Lazily creates the shared instance. Every access also records it as the instance Revert
-	/// returns to.
+	/// Lazily creates the shared instance.
 	/// </summary>
 	public static OptionsFile Instance {
 		get{
 			if (s_instance == null) {
 				s_instance = new OptionsFile ();
 			} 
-			s_prevInstance = s_instance;
 			return s_instance;
 		}
 	}

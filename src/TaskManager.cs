@@ -21,15 +21,16 @@ public class TaskManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Removes the message event listeners if any tasks are currently active
+    /// Removes the message event listeners of the tasks that were started
     /// </summary>
     private void OnDisable()
     {
-        // Only listeners of tasks still active are removed; finished tasks were already dropped
-        // from this list.
-        foreach (Task task in m_currentActiveTasks)
+        // A finished task keeps its listener, which ignores later reports of it (each cat sends
+        // its own), so every task that was started is released here, not only the active ones.
+        foreach (Task task in allTasks.tasks)
 	    {
-            Messenger<string, bool>.RemoveListener(task.taskCompletionMessage, TaskCompletionHandler);
+            if (task.inProgress || task.complete || task.failed)
+                Messenger<string, bool>.RemoveListener(task.taskCompletionMessage, TaskCompletionHandler);
 	    }
     }
 
@@ -149,8 +150,6 @@ public class TaskManager : MonoBehaviour {
                 }
                 else //flag that the task has not met the right requirments
                 {
-                    // This flag also makes any task that requires this one fail its own
-                    // requirement check.
                     Task.hasNotMetRequirments = true;
                     Debug.Log("[TASK MANAGER] - Task + " + Task.taskName + " skipped over in add due to requirments not being met");
                 }
@@ -183,7 +182,7 @@ public class TaskManager : MonoBehaviour {
                 if(requiredTasks.taskID == loopTasks.taskID)
                 {
                     //check whether its not done yet
-                    if (loopTasks.inProgress == true || loopTasks.hasNotMetRequirments == true)
+                    if (loopTasks.complete == false)
                         return false;
                 }
             }
@@ -275,8 +274,6 @@ public class TaskManager : MonoBehaviour {
                 if (HasTaskMetRequirements(Task))
                 {
                     Task.inProgress = true;
-                    // Clearing this flag lets tasks that depend on this one become eligible later
-                    // in the same scan or in later scans.
                     Task.hasNotMetRequirments = false;
                     m_currentActiveTasks.Add(Task);
                     Messenger<string, bool>.AddListener(Task.taskCompletionMessage, TaskCompletionHandler);

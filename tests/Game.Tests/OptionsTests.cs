@@ -140,6 +140,8 @@ public class OptionsTests
 		m_ui.bgmSlider.GetComponent<Slider>().value = 0.2f;
 		m_ui.invertXCheckbox.GetComponent<Toggle>().isOn = true;
 		Assert.Equal(0.1f, Volume(TRACK_TYPE.BGM), 4);
+		// An edit made straight on the options is dropped as well.
+		OptionsFile.Instance.masterVolume = 0.5f;
 
 		m_ui.CloseOptionsMenu();
 

@@ -165,6 +165,17 @@ public class TaskTests
 	}
 
 	[Fact]
+	public void AFailedTaskKeepsTheTasksNeedingItWaiting()
+	{
+		BuildScene(3);
+		LoadTasks(1);
+
+		Report("TaskCRotateCamera", false);
+
+		Assert.Empty(Active());
+	}
+
+	[Fact]
 	public void ARepeatedCompletionMessageIsIgnored()
 	{
 		BuildScene(3);
@@ -236,8 +247,9 @@ public class TaskTests
 		BuildScene(3);
 		LoadTasks();
 		Report("TaskCMoveCamera");
-		Report("TaskCRotateCamera", false);
-		Assert.Equal("Closed (2)", m_window.closeButtonText.text);
+		Report("TaskCRotateCamera");
+		Report("TaskCMapCamera", false);
+		Assert.Equal("Closed (3)", m_window.closeButtonText.text);
 		m_window.OpenWindow();
 
 		m_window.SetTasksOpenClosed(false);
@@ -245,9 +257,9 @@ public class TaskTests
 
 		Assert.Equal("Closed", m_window.closeButtonText.text);
 		UITaskItem[] closed = Items().OrderBy(i => i.GetTaskID()).ToArray();
-		Assert.Equal(new[] { "Move the Camera", "Rotate the Camera" }, closed.Select(i => i.taskName.text));
-		Assert.Equal(new[] { true, false }, closed.Select(i => i.tickObject.activeSelf));
-		Assert.Equal(new[] { false, true }, closed.Select(i => i.crossObject.activeSelf));
+		Assert.Equal(new[] { "Move the Camera", "Rotate the Camera", "Map View" }, closed.Select(i => i.taskName.text));
+		Assert.Equal(new[] { true, true, false }, closed.Select(i => i.tickObject.activeSelf));
+		Assert.Equal(new[] { false, false, true }, closed.Select(i => i.crossObject.activeSelf));
 
 		closed[0].ClickTaskItem();
 		Assert.True(m_window.windowTaskDesc.activeSelf);
