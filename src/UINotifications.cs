@@ -39,9 +39,10 @@ public class UINotifications : UICore
 
     void OnEnable()
     {
-        // OnEnable sets the static instance and clears the fillers before the saved notifications
+        // OnEnable sets the static instance and clears both lists before the saved notifications
         // are loaded.
         m_instance = this;
+        m_currentNotifications = new List<NormalNotificationEnum>();
         m_templateFillers = new List<string[]>();
         UpdateButtonText();
         LoadNotificationsFromSave();
@@ -107,9 +108,8 @@ public class UINotifications : UICore
 
     public void AddNotification(NormalNotificationEnum notificationType, params string[] templateFillers)
     {
-        // The check uses greater-than and removes only one entry before adding, so the list can
-        // reach maxNotifications + 1 entries.
-        if (m_currentNotifications.Count > maxNotifications) //Makes the max notifications
+        // The oldest entry makes room before adding, so the list stays at maxNotifications.
+        if (m_currentNotifications.Count >= maxNotifications) //Makes the max notifications
         {
             //remove at index 0 on both lists
             m_currentNotifications.RemoveAt(0);

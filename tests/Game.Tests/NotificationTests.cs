@@ -97,9 +97,23 @@ public class NotificationTests
 		}
 		TestWorld.Step();
 
-		// One over the cap is kept before the oldest is dropped; newest first.
-		Assert.Equal(new[] { "Dot won a fight", "Cid won a fight", "Bob won a fight" }, Rows().Select(r => r.notificationText.text));
+		// The oldest are dropped at the cap; newest first.
+		Assert.Equal(new[] { "Dot won a fight", "Cid won a fight" }, Rows().Select(r => r.notificationText.text));
 		Assert.Equal("2", Badge);
+	}
+
+	[Fact]
+	public void EnablingAgainShowsTheSavedList()
+	{
+		m_notes = Build(10);
+		m_notes.AddNotification(NormalNotificationEnum.ENEMY_CAT);
+		SaveFile.Instance.Save();
+
+		m_notes.gameObject.SetActive(false);
+		m_notes.gameObject.SetActive(true);
+		TestWorld.Step();
+
+		Assert.Equal(new[] { "Enemy cats appeared" }, Rows().Select(r => r.notificationText.text));
 	}
 
 	[Fact]
