@@ -93,8 +93,8 @@ public class UITutorial : UICore
         // m_currentListPos; the first card is overwritten just below.
         LoadMenuText();
 
-        // On a null or empty list the game stays paused and dimmed with the TUTORIAL context
-        // added, but holder stays hidden and m_open stays false.
+        // On a null or empty list there is nothing to show, so the pause, input context and
+        // dimmer are undone at once.
         if( m_currentListItems != null && m_currentListItems.Count > 0 )
         {
             SetTutorialItemInfo( m_currentListItems[ 0 ], 1, 0 );
@@ -107,6 +107,10 @@ public class UITutorial : UICore
             m_open = true;
 
             backButton.SetActive( false );
+        }
+        else
+        {
+            CloseTutorialInfo();
         }
     }
 

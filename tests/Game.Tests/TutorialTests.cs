@@ -110,6 +110,17 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void WithNoPagesTheGameRunsOn()
+	{
+		UITutorial tutorial = BuildTutorial();
+		tutorial.newGameTutorialItems.Clear();
+		Open();
+
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(tutorial.dimmer.activeSelf || InputManager.HasContext(InputContext.TUTORIAL));
+	}
+
+	[Fact]
 	public void BackStepsToThePreviousPageAndHidesItselfOnTheFirst()
 	{
 		UITutorial tutorial = BuildTutorial();
