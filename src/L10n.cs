@@ -331,8 +331,9 @@ public class L10n
                 var values3 = text.Split('\n');
                 string keyVariablePattern = "\\(.+\\)";
                 string key = values3[0];
-                // Each block needs a line after its key, or this index throws.
-                string value = values3[1];
+                // Each block needs a line after its key, or this index throws. A CRLF pack leaves
+                // '\r' on the line, which is trimmed as on the key.
+                string value = values3[1].TrimEnd('\r');
 
                 var i = 0;
                 key = key.Trim('\r', ']');

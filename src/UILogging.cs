@@ -85,8 +85,9 @@ public class UILogging : MonoBehaviour
 		// Unity log messages are routed into HandleLog only while this component is enabled.
 		// OnDisable clears the callback.
 		Application.RegisterLogCallback(HandleLog);
-		// The toggles all start false, so this call starts the console with normal logs shown.
-		OpenNormalLog();
+		// Normal logs are shown whenever the console is enabled; the toggle is only flipped when off.
+		if (!m_LogOpen)
+			OpenNormalLog();
 	}
 
     void OnDisable()
@@ -195,7 +196,7 @@ public class UILogging : MonoBehaviour
 		}
 
 		//convert the string to a byte array
-		byte[] myByte = System.Text.Encoding.ASCII.GetBytes(text);
+		byte[] myByte = System.Text.Encoding.UTF8.GetBytes(text);
 
 		//Write all bytes to this location
 		File.WriteAllBytes(totalPath, myByte);
@@ -266,14 +267,14 @@ public class UILogging : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The frame rate shown is the mean of timeScale divided by deltaTime over about half a second.
-	/// With timeScale at 0, for example while paused, it reads 0.
+	/// The frame rate shown is the mean of timeScale divided by the unscaled frame time over about
+	/// half a second. With timeScale at 0, for example while paused, it reads 0.
 	/// </summary>
 	private void Update()
 	{
 		//Update the FPS counter
-		m_TimeLeft -= Time.deltaTime;
-		m_AccumulatedFPS += Time.timeScale / Time.deltaTime;
+		m_TimeLeft -= Time.unscaledDeltaTime;
+		m_AccumulatedFPS += Time.timeScale / Time.unscaledDeltaTime;
 		++m_Frames;
 
 		if (m_TimeLeft <= 0.0)
