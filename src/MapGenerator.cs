@@ -299,7 +299,7 @@ public class MapGenerator : MonoBehaviour {
                     // A cell blocks the warehouse if it is road, already claimed, or an unclaimed
                     // building cell whose own noise pick is not the warehouse set. This keeps
                     // warehouses inside areas where the noise agrees.
-                    if (segmentSet[m][n] == WORLD_SET.ROAD || ((int)segmentSet[m][n] == 0 && PickBuildingIndexFromSet(xPosition + m, zPosition + n, 4) != (int)BUILDING_SET.PASSIVELESS_BUILDING) ||
+                    if (segmentSet[m][n] == WORLD_SET.ROAD || ((int)segmentSet[m][n] == 0 && PickBuildingIndexFromSet(xPosition + m - i, zPosition + n - j, m_buildings.Length) != (int)BUILDING_SET.PASSIVELESS_BUILDING) ||
                         segmentSet[m][n] == WORLD_SET.NONE ) {
                         fit = false; break;
                     }

@@ -249,6 +249,22 @@ public class MapTests
 	}
 
 	[Fact]
+	public void WarehousesStandOnlyWhereTheNoisePicksTheirSet()
+	{
+		BuildMain(42);
+		m_map.LoadMap(true);
+		HashSet<Vector2> roads = new HashSet<Vector2>(SaveFile.Instance.roadCoordinates.Select(t => t.roadCoords));
+		Vector2[] steps = { Vector2.up, -Vector2.up, Vector2.right, -Vector2.right };
+		// Each warehouse cell that no road borders (those are shops) is one where the noise picks the third set.
+		Assert.All(StartBlock().SelectMany(s => Placed(s.x, s.z)).Where(g => Kind(g) == "Warehouse"), g =>
+			Assert.All(from x in new[] { 0, 1 } from z in new[] { 0, 1 } select new Vector2(g.transform.position.x + x, g.transform.position.z + z), c =>
+			{
+				double h = SimplexNoise.noise(c.x / 20.0, 42, c.y / 20.0);
+				Assert.True(steps.Any(s => roads.Contains(c + s)) || h < 0 || h * 3 >= 2, c + " is no warehouse cell");
+			}));
+	}
+
+	[Fact]
 	public void RoadTilesOfTheStartBlockFormOneNetwork()
 	{
 		BuildMain();
