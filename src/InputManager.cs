@@ -45,8 +45,8 @@ public class InputManager : Singleton<InputManager> {
 		{
 			if(m_contexts.Count > 0)
 			{
-				// Falls back to the oldest remaining context, not the one added most recently.
-				m_currentContext = m_contexts[0];
+				// Falls back to the context added most recently of those that remain.
+				m_currentContext = m_contexts[m_contexts.Count - 1];
 			}
 			else 
 			{
@@ -70,10 +70,8 @@ public class InputManager : Singleton<InputManager> {
 	public static bool HasContext(InputContext context){
 		Debug.Log (m_contexts.Find (delegate(InputContext p) {
 			return p== context;		}));
-		// Find returns default(InputContext) when nothing matches, so a query for the enum's
-		// default value is true even when the list is empty.
-		return (m_contexts.Find (delegate(InputContext p) {
-			return p == context;	}) == context);
+		return m_contexts.Exists (delegate(InputContext p) {
+			return p == context;	});
 	}
 	
 	public static InputContext GetCurrentContext()

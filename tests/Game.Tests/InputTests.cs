@@ -26,20 +26,19 @@ public class InputTests
 	}
 
 	[Fact]
-	public void TheNewestContextIsCurrentAndRemovingItFallsBackToTheOldestThenToGame()
+	public void TheNewestContextIsCurrentAndRemovingItFallsBackToThePreviousThenToGame()
 	{
 		InputManager.RemoveAllContexts(InputContext.MENU);
 		Assert.Equal(InputContext.MENU, InputManager.GetCurrentContext());
 		Assert.False(InputManager.HasContext(InputContext.GAME));
-		// MENU is the enum's default value, which the search also gives when nothing matches.
-		Assert.True(InputManager.HasContext(InputContext.MENU));
+		Assert.False(InputManager.HasContext(InputContext.MENU));
 
 		InputManager.AddInputContext(InputContext.GAME);
 		InputManager.AddInputContext(InputContext.OPTIONS);
 		InputManager.AddInputContext(InputContext.LOGGING);
 		Assert.Equal(InputContext.LOGGING, InputManager.GetCurrentContext());
 		InputManager.RemoveInputContext(InputContext.LOGGING);
-		Assert.Equal(InputContext.GAME, InputManager.GetCurrentContext());
+		Assert.Equal(InputContext.OPTIONS, InputManager.GetCurrentContext());
 		InputManager.RemoveInputContext(InputContext.OPTIONS);
 		Assert.Equal(InputContext.GAME, InputManager.GetCurrentContext());
 		Assert.False(InputManager.HasContext(InputContext.OPTIONS));
