@@ -709,13 +709,13 @@ public class MapGenerator : MonoBehaviour {
 
 				if (!warehouse && !pizzeria && !isPoi) {
 
-	                GameObject newItem = GameObjectManager.GetObjectFromPool(rooftopItems[Random.Range(0, rooftopItems.Length - 1)]);
+	                GameObject newItem = GameObjectManager.GetObjectFromPool(rooftopItems[Random.Range(0, rooftopItems.Length)]);
 	                // The item sits just below the top of the prefab's bounds, corrected for the
 	                // prefab's own vertical offset.
 	                float height = buildingBelow.renderer.bounds.size.y - buildingBelow.transform.position.y - 0.01f;
 	                float[] rotations = {0, 90, 180, 270};
 
-	                newItem.transform.rotation = Quaternion.Euler(new Vector3(0, rotations[Random.Range(0, rotations.Length - 1)], 0));
+	                newItem.transform.rotation = Quaternion.Euler(new Vector3(0, rotations[Random.Range(0, rotations.Length)], 0));
 	                newItem.transform.position = new Vector3(xPosition, height, zPosition);
 	                segmentRoot.AddChild(newItem);
 				}
