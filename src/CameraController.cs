@@ -69,9 +69,12 @@ public class CameraController : MonoBehaviour {
         Messenger.AddListener("RotateCameraViewLeft", RotateClockwise);
         Messenger.AddListener("RotateCameraViewRight", RotateAntiClockwise);
         Messenger.AddListener("GameBoundsChanged", GameBoundsChanged);
-        Messenger.AddListener("TaskEMoveCamera", EnableTaskMoveCamera);
-        Messenger.AddListener("TaskERotateCamera", EnableTaskRotateCamera);
-        Messenger.AddListener("TaskEMapCamera", EnableTaskMapCamera);
+        if (!m_sendTaskCameraMovement)
+            Messenger.AddListener("TaskEMoveCamera", EnableTaskMoveCamera);
+        if (!m_sendTaskCameraRotation)
+            Messenger.AddListener("TaskERotateCamera", EnableTaskRotateCamera);
+        if (!m_sendTaskMapCamera)
+            Messenger.AddListener("TaskEMapCamera", EnableTaskMapCamera);
         Messenger.AddListener("CompassClicked", MoveToMapView);
     }
     void OnDisable()

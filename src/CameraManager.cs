@@ -61,17 +61,20 @@ public class CameraManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The three task listeners remove themselves after their first message. OnDisable allows for
-	/// that.
+	/// The three task listeners remove themselves after their first message. OnEnable and OnDisable
+	/// allow for that.
 	/// </summary>
 	void OnEnable()
 	{
 		Messenger.AddListener("RotateCameraViewLeft", RotateCameraViewClockwise);
 		Messenger.AddListener("RotateCameraViewRight", RotateCameraViewAntiClockwise);
 		Messenger.AddListener("GameBoundsChanged", GameBoundsChanged);
-		Messenger.AddListener("TaskEMoveCamera",  EnableTaskMoveCamera);
-		Messenger.AddListener("TaskERotateCamera", EnableTaskRotateCamera);
-		Messenger.AddListener("TaskEMapCamera", EnableTaskMapCamera);
+		if (m_sendTaskCameraMovement == false)
+			Messenger.AddListener("TaskEMoveCamera",  EnableTaskMoveCamera);
+		if (m_sendTaskCameraRotation == false)
+			Messenger.AddListener("TaskERotateCamera", EnableTaskRotateCamera);
+		if (m_sendTaskMapCamera == false)
+			Messenger.AddListener("TaskEMapCamera", EnableTaskMapCamera);
 		Messenger.AddListener("CompassClicked", MoveToMapView);
 	}
 	
