@@ -299,7 +299,7 @@ public class MapGenerator : MonoBehaviour {
                     // A cell blocks the warehouse if it is road, already claimed, or an unclaimed
                     // building cell whose own noise pick is not the warehouse set. This keeps
                     // warehouses inside areas where the noise agrees.
-                    if (segmentSet[m][n] == WORLD_SET.ROAD || ((int)segmentSet[m][n] == 0 && PickBuildingIndexFromSet(xPosition + m, zPosition + n, 4) != (int)BUILDING_SET.PASSIVELESS_BUILDING) ||
+                    if (segmentSet[m][n] == WORLD_SET.ROAD || ((int)segmentSet[m][n] == 0 && PickBuildingIndexFromSet(xPosition + m - i, zPosition + n - j, m_buildings.Length) != (int)BUILDING_SET.PASSIVELESS_BUILDING) ||
                         segmentSet[m][n] == WORLD_SET.NONE ) {
                         fit = false; break;
                     }
@@ -709,13 +709,13 @@ public class MapGenerator : MonoBehaviour {
 
 				if (!warehouse && !pizzeria && !isPoi) {
 
-	                GameObject newItem = GameObjectManager.GetObjectFromPool(rooftopItems[Random.Range(0, rooftopItems.Length - 1)]);
+	                GameObject newItem = GameObjectManager.GetObjectFromPool(rooftopItems[Random.Range(0, rooftopItems.Length)]);
 	                // The item sits just below the top of the prefab's bounds, corrected for the
 	                // prefab's own vertical offset.
 	                float height = buildingBelow.renderer.bounds.size.y - buildingBelow.transform.position.y - 0.01f;
 	                float[] rotations = {0, 90, 180, 270};
 
-	                newItem.transform.rotation = Quaternion.Euler(new Vector3(0, rotations[Random.Range(0, rotations.Length - 1)], 0));
+	                newItem.transform.rotation = Quaternion.Euler(new Vector3(0, rotations[Random.Range(0, rotations.Length)], 0));
 	                newItem.transform.position = new Vector3(xPosition, height, zPosition);
 	                segmentRoot.AddChild(newItem);
 				}
