@@ -43,8 +43,8 @@ public class AIController : MonoBehaviour {
 	private GameObject				matingPartner;
 	private bool					m_onActionTile;
 	private Vector2					m_seekTargetVector	 = new Vector2();
-	private int						m_enemyCatTargetObj  = -1;
-	private int						m_playerCatTargetObj = -1;
+	private GameObject				m_enemyCatTargetObj;
+	private GameObject				m_playerCatTargetObj;
 	private Vector2					m_enemyCatTarget	 = new Vector2();
 	private Vector2					m_playerCatTarget	 = new Vector2();
 	private Transform				m_transform;
@@ -115,9 +115,10 @@ public class AIController : MonoBehaviour {
 		m_entityBehaviour = GetComponent<EntityBehaviour>();
 		m_entityStats = GetComponent<EntityStats>();
 		m_entityController = EntityController.Get();
-		// Enemy cats can always report the fight task, whatever broadcast they have received.
+		// Enemy cats can always report the fight task, whatever broadcast they have received; the
+		// handler also drops its listener, as OnDisable then leaves it.
 		if(m_entityStats.isEnemyCat){
-			m_sendTaskFight = true;
+			EnableTaskFight();
 		}
 	}
 
@@ -129,7 +130,7 @@ public class AIController : MonoBehaviour {
 	void FixedUpdate () {
 
 		// Enemy cat failsafe
-		if(m_entityStats.isEnemyCat && m_entityBehaviour.currentEntityAction == ENTITY_STATE.FIGHTING && m_enemyCatTargetObj == -1){
+		if(m_entityStats.isEnemyCat && m_entityBehaviour.currentEntityAction == ENTITY_STATE.FIGHTING && m_enemyCatTargetObj == null){
 			m_entityBehaviour.currentEntityAction = ENTITY_STATE.ANGRY;
 		}
 
@@ -140,7 +141,7 @@ public class AIController : MonoBehaviour {
 				EntityStats targetStats = entity.GetComponent<EntityStats>();
 				EntityBehaviour targetBehaviour = entity.GetComponent<EntityBehaviour>();
 				if(!targetStats.isEnemyCat && !targetStats.isEnemy && !targetStats.isKitten  && targetBehaviour.currentEntityAction == ENTITY_STATE.WANDER && Vector3.Distance(m_transform.position, entity.transform.position) < enemySearchRange){
-					m_enemyCatTargetObj = m_entityController.m_entities.IndexOf(entity);
+					m_enemyCatTargetObj = entity;
 					m_enemyCatTarget = entity.GetComponent<AIController>().roadCoord;
 					m_entityBehaviour.currentEntityAction = ENTITY_STATE.ANGRY;
 					stateChange = true;
@@ -155,8 +156,9 @@ public class AIController : MonoBehaviour {
 			m_entityBehaviour.currentEntityAction = ENTITY_STATE.WANDER;
 		}
 
-		// Re-planning releases the tile slot held for m_seekTarget. The count is clamped at 0
-		// because a cat can change state without ever having taken a slot.
+		// Re-planning releases the tile slot held for m_seekTarget; a wander (m_hasTarget) holds
+		// none. The count is clamped at 0 because a cat can change state without ever having
+		// taken a slot.
 		if(stateChange) {
 			
 			if(m_entityController.potentialParents.Contains(gameObject)){
@@ -176,8 +178,10 @@ public class AIController : MonoBehaviour {
 			// -1 makes MoveOnPath start from waypoint index 0 of the new path.
 			m_wayPointTotal = -1;
 			m_hasPath = false;
+			if(!m_hasTarget){
+				SaveFile.Instance.roadCoordinates[m_seekTarget].catsOntile--;
+			}
 			m_hasTarget = false;
-			SaveFile.Instance.roadCoordinates[m_seekTarget].catsOntile--;
 			if(SaveFile.Instance.roadCoordinates[m_seekTarget].catsOntile < 0){
 				SaveFile.Instance.roadCoordinates[m_seekTarget].catsOntile = 0;
 			}
@@ -192,10 +196,10 @@ public class AIController : MonoBehaviour {
 					m_onActionTile = false;
 					int wanderDestination = 0;
 					while(!m_hasTarget) {
-						// Random.Range with ints excludes the upper bound, so the last road tile
-						// is never chosen. The loop spins until it finds an unlocked safeSpawn
-						// tile, so at least one such tile must exist at another index.
-						wanderDestination = Random.Range(0, SaveFile.Instance.roadCoordinates.Count-1);
+						// Random.Range with ints excludes the upper bound, so Count lets the last
+						// road tile be chosen too. The loop spins until it finds an unlocked
+						// safeSpawn tile.
+						wanderDestination = Random.Range(0, SaveFile.Instance.roadCoordinates.Count);
 						if(SaveFile.Instance.roadCoordinates[wanderDestination].unlocked && SaveFile.Instance.roadCoordinates[wanderDestination].safeSpawn) {
 							m_hasTarget = true;
 						}
@@ -346,13 +350,15 @@ public class AIController : MonoBehaviour {
 							if(Vector3.Distance(m_transform.position, entity.transform.position) < alliedSearchRange){
 								m_playerCatTarget = entity.GetComponent<AIController>().roadCoord;
 								otherCatController.isTargetted = true;
-								m_playerCatTargetObj = m_entityController.m_entities.IndexOf(entity);
-								// Stores this cat's own index in m_enemyCatTargetObj, so the
-								// enemy-cat failsafe in FixedUpdate does not reset it to ANGRY.
-								m_enemyCatTargetObj = m_entityController.m_entities.IndexOf(this.gameObject);
+								m_playerCatTargetObj = entity;
+								// Stores this cat in m_enemyCatTargetObj, so the enemy-cat
+								// failsafe in FixedUpdate does not reset it to ANGRY.
+								m_enemyCatTargetObj = this.gameObject;
 								enemyCatFound = true;
+								// Undoes the WANDER and re-plan that cats earlier in the scan set,
+								// so the path planned now is kept.
 								m_entityBehaviour.currentEntityAction = ENTITY_STATE.ANGRY;
-								stateChange = true;
+								stateChange = false;
 								return;
 							}
 							continue;
@@ -476,12 +482,13 @@ public class AIController : MonoBehaviour {
 			}
 
 			// For a need state, the first suitable tile taken from the open set replaces the
-			// chosen target. That makes the path end at a nearer free tile even if FindTarget
-			// picked another one.
+			// chosen target and m_seekTarget. That makes the path end, and the slot be taken, at
+			// a nearer free tile even if FindTarget picked another one.
 			if (m_entityBehaviour.currentEntityAction == ENTITY_STATE.HUNGRY
 			    && currentNode.hasFood
 			    && currentNode.catsOntile < currentNode.catsAllowed) {
 				targetNode = currentNode;
+				m_seekTarget = SaveFile.Instance.roadCoordinates.IndexOf(currentNode);
 				RetracePath(startNode, targetNode);
 				return;
 			}
@@ -490,6 +497,7 @@ public class AIController : MonoBehaviour {
 			   && currentNode.hasSleep
 			   && currentNode.catsOntile < currentNode.catsAllowed) {
 				targetNode = currentNode;
+				m_seekTarget = SaveFile.Instance.roadCoordinates.IndexOf(currentNode);
 				RetracePath(startNode, targetNode);
 				return;
 			}
@@ -499,6 +507,7 @@ public class AIController : MonoBehaviour {
 			   && currentNode.catsOntile < currentNode.catsAllowed
 			   && matingPartner == null) {
 				targetNode = currentNode;
+				m_seekTarget = SaveFile.Instance.roadCoordinates.IndexOf(currentNode);
 				RetracePath(startNode, targetNode);
 				return;
 			}
@@ -723,27 +732,27 @@ public class AIController : MonoBehaviour {
 					if(!m_entityStats.isEnemyCat){
 						Debug.Log("checking");
 						m_entityBehaviour.currentEntityAction = ENTITY_STATE.FIGHTING;
-						// m_playerCatTargetObj is an index into m_entities. It is only valid while
-						// that list is not reordered between targeting and arrival.
-						AIController enemyController = m_entityController.m_entities[m_playerCatTargetObj].GetComponent<AIController>();
+						// m_playerCatTargetObj is the targeted cat itself, so it holds however
+						// m_entities changes between targeting and arrival.
+						AIController enemyController = m_playerCatTargetObj.GetComponent<AIController>();
 						enemyController.m_entityBehaviour.currentEntityAction = ENTITY_STATE.FIGHTING;
 						enemyController.m_seekTargetVector = enemyController.roadCoord;
-						enemyController.m_enemyCatTargetObj = m_entityController.m_entities.IndexOf(gameObject);
+						enemyController.m_enemyCatTargetObj = gameObject;
 						enemyController.Seek(enemyController.m_seekTargetVector);
 						Debug.Log("Ally is attacking cat");
 						GameObject ally = this.gameObject;
-						GameObject target = m_entityController.m_entities[m_playerCatTargetObj];
+						GameObject target = m_playerCatTargetObj;
 						// The coroutine is started on the enemy's controller, so it stops if that
 						// enemy is disabled or destroyed.
 						enemyController.StartCoroutine(CombatTimer(ally,target));
 					} else if(m_entityStats.isEnemyCat && !isTargetted){
 						m_entityBehaviour.currentEntityAction = ENTITY_STATE.FIGHTING;
-						AIController allyController = m_entityController.m_entities[m_enemyCatTargetObj].GetComponent<AIController>();
+						AIController allyController = m_enemyCatTargetObj.GetComponent<AIController>();
 						allyController.m_entityBehaviour.currentEntityAction = ENTITY_STATE.FIGHTING;
 						allyController.m_seekTargetVector = allyController.roadCoord;
 						allyController.Seek(allyController.m_seekTargetVector);
 						Debug.Log("Enemy is attacking cat");
-						GameObject ally = m_entityController.m_entities[m_enemyCatTargetObj];
+						GameObject ally = m_enemyCatTargetObj;
 						GameObject target = this.gameObject;
 						StartCoroutine(CombatTimer(ally,target));
 					}
@@ -947,9 +956,9 @@ public class AIController : MonoBehaviour {
 
 			if (enemyCatStats.isEnemyCat) {
 				if(m_entityController.GetAverageHappiness() > enemyCatJoinThreshold){
-					// Random.Range(0, 100) returns 0 to 99, so the join probability is (99 -
-					// enemyCatJoinChance)/100. For example, a chance of 70 gives 29%.
-					if (Random.Range (0, 100) > enemyCatJoinChance) {
+					// Random.Range(0, 100) returns 0 to 99, so the join probability is
+					// enemyCatJoinChance/100. For example, a chance of 70 gives 70%.
+					if (Random.Range (0, 100) < enemyCatJoinChance) {
 						Debug.Log ("Bonus! Enemy cat has opted to join clan");
 						UINotifications.Get ().AddNotification (NormalNotificationEnum.ENEMY_JOINS, new string[] {enemyCatStats.GetName (), alliedCatStats.GetName ()});
 						enemyCatStats.MakeAlly ();

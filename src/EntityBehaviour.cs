@@ -47,17 +47,17 @@ public class EntityBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Assumes the finished action is at index 0; the next queued action becomes current before the
-    /// finished one is removed.
+    /// Assumes the finished action is at index 0; the next queued action is taken before the
+    /// finished one is removed, and then becomes current.
     /// </summary>
     public void CatReachedMaxNeedValue(ENTITY_STATE catAction)
     {
         //Can move onto next path.
         if (entityStatActions.Count > 1)
         {
-            currentEntityAction = entityStatActions[1];
+            ENTITY_STATE nextAction = entityStatActions[1];
             entityStatActions.Remove(catAction);
-            SetAIToCatAction(currentEntityAction);
+            SetAIToCatAction(nextAction);
         }
         //Cat has no more tasks and should wander now.
         else
@@ -77,8 +77,7 @@ public class EntityBehaviour : MonoBehaviour
         entityStatActions.Remove(catAction);
         if (entityStatActions.Count > 0)
         {
-            currentEntityAction = entityStatActions[0];
-            SetAIToCatAction(currentEntityAction);
+            SetAIToCatAction(entityStatActions[0]);
         }
     }
 

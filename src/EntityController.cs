@@ -280,9 +280,9 @@ public class EntityController : MonoBehaviour {
 		// qualifies, this loop never ends.
 		while (!foundPosition)
 		{
-			// The int overload of Random.Range excludes its upper bound, so the last entry in
-			// roadCoords is never picked. With a single entry, this always yields 0.
-			j = Random.Range(0, roadCoords.Count-1);
+			// The int overload of Random.Range excludes its upper bound, so Count lets every
+			// entry in roadCoords, the last too, be picked.
+			j = Random.Range(0, roadCoords.Count);
 			
 			if (roadCoords[j].unlocked && roadCoords[j].safeSpawn)
 			{

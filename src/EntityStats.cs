@@ -334,6 +334,7 @@ public class EntityStats : MonoBehaviour
 		m_alertness = stats.alertness;
 		
 		m_happiness = stats.happiness;
+		m_lifeEvents = new List<CAT_LIFE_EVENTS>(stats.lifeEvents);
 		
 		m_totalMinAlertnessActionPercent = stats.totalMinAlertnessActionPercent;
 		m_totalMaxAlertnessDonePercent = stats.totalMaxAlertnessDonePercent;
@@ -496,20 +497,26 @@ public class EntityStats : MonoBehaviour
 					}
 					else
 					{
-						// With five or fewer events every entry of the modifier table is applied,
-						// whatever events the parents had.
-						foreach(CatLifeEventItem catLifeEventValue in m_catLifeEventValues)
+						// With five or fewer events each of them applies its entry of the modifier
+						// table.
+						foreach(CAT_LIFE_EVENTS currentLifeEvent in lifeEvents)
 						{
-							m_baseAggressiveStat += catLifeEventValue.aggressiveStatMod;
-							m_baseGreedyStat += catLifeEventValue.greedyStatMod;
-							m_baseLazyStat += catLifeEventValue.lazyStatMod;
-							m_baseLoverStat += catLifeEventValue.loverStatMod;
-							
-							m_totalMaxAlertnessDonePercent += catLifeEventValue.tirenessMaxPercentMod;
-							m_totalMinAlertnessActionPercent += catLifeEventValue.tirednessMinPercentMod;
-							
-							m_totalMaxFullnessDonePercent += catLifeEventValue.fullnessMaxPercentMod;
-							m_totalMinFullnessActionPercent += catLifeEventValue.fullnessMinPercentMod;
+							foreach(CatLifeEventItem catLifeEventValue in m_catLifeEventValues)
+							{
+								if(catLifeEventValue.catLifeEvent == currentLifeEvent)
+								{
+									m_baseAggressiveStat += catLifeEventValue.aggressiveStatMod;
+									m_baseGreedyStat += catLifeEventValue.greedyStatMod;
+									m_baseLazyStat += catLifeEventValue.lazyStatMod;
+									m_baseLoverStat += catLifeEventValue.loverStatMod;
+									
+									m_totalMaxAlertnessDonePercent += catLifeEventValue.tirenessMaxPercentMod;
+									m_totalMinAlertnessActionPercent += catLifeEventValue.tirednessMinPercentMod;
+									
+									m_totalMaxFullnessDonePercent += catLifeEventValue.fullnessMaxPercentMod;
+									m_totalMinFullnessActionPercent += catLifeEventValue.fullnessMinPercentMod;
+								}
+							}
 						}
 					}
 
@@ -907,10 +914,9 @@ public class EntityStats : MonoBehaviour
 		// Uses the total greedy stat, so passives speed up eating.
 		m_fullness += baseFullnessGain + (m_totalGreedyStat / 400.0f);
 		
-		m_sentFullnessRequest = false;
-		
 		if(m_fullness >= (MAX_NEEDS_VALUE * (m_totalMaxFullnessDonePercent / 100.0f)) && m_sentFullnessRequest)
 		{
+			m_sentFullnessRequest = false;
 			m_entityBehaviour.CatReachedNeedCapValue(ENTITY_STATE.HUNGRY);
 		}
 		
@@ -939,10 +945,9 @@ public class EntityStats : MonoBehaviour
 		// Uses the total lazy stat, so passives speed up sleeping.
 		m_alertness += baseAlertnessGain + (m_totalLazyStat / 400.0f);
 		
-		m_sentAlertnessRequest = false;
-		
 		if(m_alertness >= (MAX_NEEDS_VALUE * (m_totalMaxAlertnessDonePercent / 100.0f)) && m_sentAlertnessRequest)
 		{
+			m_sentAlertnessRequest = false;
 			m_entityBehaviour.CatReachedNeedCapValue(ENTITY_STATE.SLEEPY);
 		}
 		

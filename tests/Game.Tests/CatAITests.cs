@@ -57,6 +57,45 @@ public class CatAITests
 	}
 
 	[Fact]
+	public void ACatFedToItsCapOrItsFillGoesOnToTheNextQueuedNeed()
+	{
+		GameObject near = CatCity.Load(4f, 0f, 34.8f);
+		GameObject far = CatCity.Load(0f, 3f, 34.8f);
+		near.Of<EntityStats>().baseFullnessGain = 8f;
+		near.Of<EntityBehaviour>().entityStatActions.Add(ENTITY_STATE.SLEEPY);
+		far.Of<EntityBehaviour>().entityStatActions.Add(ENTITY_STATE.SLEEPY);
+
+		Assert.True(CatCity.Until(() => near.State() == ENTITY_STATE.SLEEPY));
+		Assert.True(near.Of<EntityStats>().GetEntityStats().fullness < 100f);
+		Assert.True(WalkUntil(near, () => near.State() == ENTITY_STATE.SLEEPING));
+		Assert.True(WalkUntil(far, () => far.State() == ENTITY_STATE.SLEEPING));
+	}
+
+	[Fact]
+	public void AHungryCatStoppingAtANearerFoodTileTakesItsSlotThere()
+	{
+		CatCity.Tile(1, 4).hasFood = true;
+		GameObject cat = CatCity.Load(0f, 0f);
+		cat.Of<EntityBehaviour>().CatUserAction(ENTITY_STATE.HUNGRY);
+
+		Assert.True(CatCity.Until(() => cat.State() == ENTITY_STATE.EATING));
+		Assert.Equal(new[] { 1, 0 }, new[] { CatCity.Tile(1, 4).catsOntile, CatCity.Tile(4, 0).catsOntile });
+	}
+
+	[Fact]
+	public void AWanderCanEndOnTheLastRoadTileAndHoldsNoSlot()
+	{
+		foreach (RoadCoords r in SaveFile.Instance.roadCoordinates) r.safeSpawn = r.roadCoords.x == 4 && r.roadCoords.y < 2;
+		CatCity.Tile(0, 0).catsOntile = 1;
+		GameObject cat = CatCity.Load(4f, 1f);
+		List<RoadCoords> goals = new List<RoadCoords>();
+		CatCity.Until(() => { goals.Add(cat.Of<AIController>().targetNode); return false; }, 100);
+
+		Assert.Contains(CatCity.Tile(4, 0), goals);
+		Assert.Equal(1, CatCity.Tile(0, 0).catsOntile);
+	}
+
+	[Fact]
 	public void PathsRunOverUnlockedRoadTilesAndTheDebugFlagMarksEachNewPathsWaypoints()
 	{
 		GameObject cat = CatCity.Load(4f, 1f);
@@ -132,7 +171,7 @@ public class CatAITests
 		GameObject ally = CatCity.Load(1f, 4f, aggressive: 100f, lover: 0f);
 		GameObject enemy = CatCity.Load(3f, 4f, 100f, 10f, aggressive: 0f, lover: 0f, enemyCat: true);
 		enemy.Of<AIController>().enemySearchRange = 0f;
-		ally.Of<AIController>().enemyCatJoinChance = joins ? -1 : 100;
+		ally.Of<AIController>().enemyCatJoinChance = joins ? 100 : 0;
 		ally.Of<EntityBehaviour>().CatUserAction(ENTITY_STATE.ANGRY);
 
 		Assert.True(CatCity.Until(() => ally.State() == ENTITY_STATE.FIGHTING));
@@ -145,6 +184,23 @@ public class CatAITests
 		Assert.Equal(joins ? "Selectable" : "Cat", enemy.tag);
 		Assert.Equal(!joins, enemy.Of<EntityStats>().isEnemyCat);
 		Assert.Equal(joins ? ENTITY_STATE.WANDER : ENTITY_STATE.DEAD, enemy.State());
+	}
+
+	[Fact]
+	public void AnAngryCatKeepsItsPathAndFightsItsTargetAfterAnEarlierCatLeaves()
+	{
+		GameObject gone = CatCity.Load(0f, 1f);
+		GameObject ally = CatCity.Load(1f, 4f, aggressive: 100f);
+		GameObject enemy = CatCity.Load(3f, 4f, 100f, 10f, enemyCat: true);
+		enemy.Of<AIController>().enemySearchRange = 0f;
+		ally.Of<EntityBehaviour>().CatUserAction(ENTITY_STATE.ANGRY);
+		EngineHost.Step();
+		List<Vector2> plan = ally.Of<AIController>().wayPoints;
+		Entities.RemoveEntity(gone);
+		EngineHost.Step();
+
+		Assert.Same(plan, ally.Of<AIController>().wayPoints);
+		Assert.True(CatCity.Until(() => enemy.State() == ENTITY_STATE.FIGHTING));
 	}
 
 	[Fact]

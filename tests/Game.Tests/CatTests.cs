@@ -78,6 +78,14 @@ public class CatTests
 	}
 
 	[Fact]
+	public void ASpawnCanLandOnTheLastTileOfItsList()
+	{
+		List<RoadCoords> two = new List<RoadCoords> { CatCity.Tile(4, 1), CatCity.Tile(4, 0) };
+		for (int i = 0; i < 8; i++) Entities.SpawnEntity(ENTITY_SPAWN_TYPE.ENEMYMISC, two);
+		Assert.Contains(Entities.m_entities, e => e.transform.position.z == 0f);
+	}
+
+	[Fact]
 	public void APersonalityIsTheHighestBaseStatWithTiesGoingAggressiveLoverGreedyLazy()
 	{
 		for (int i = 0; i < 12; i++)
@@ -108,6 +116,7 @@ public class CatTests
 	{
 		GameObject a = CatCity.Load(0f, 1f, 80f, 50f, aggressive: 20f, lover: 100f, greedy: 40f, lazy: 10f);
 		GameObject b = CatCity.Load(0f, 2f, 80f, 50f, aggressive: 40f, lover: 100f, greedy: 20f, lazy: 30f);
+		a.Of<EntityStats>().AddLifeEvent(CAT_LIFE_EVENTS.LOW_FOOD);
 
 		Assert.True(Entities.SpawnEntity(ENTITY_SPAWN_TYPE.PARENT, null, a, b));
 		GameObject kitten = Entities.m_entities.Last();
@@ -116,8 +125,8 @@ public class CatTests
 		Assert.Equal("Cat", kitten.tag);
 		Assert.Equal(0.5f, kitten.transform.localScale.x);
 		Assert.EndsWith(" Loaded", k.name);
-		// Parents with five or fewer events get every modifier of the prefab's table added.
-		Assert.Equal(new[] { 31f, 100f, 32f, 24f }, new[] { k.aggressiveStat, k.loverStat, k.greedyStat, k.lazyStat });
+		// Each of the parents' five or fewer events adds its modifier of the prefab's table.
+		Assert.Equal(new[] { 30f, 100f, 34f, 20f }, new[] { k.aggressiveStat, k.loverStat, k.greedyStat, k.lazyStat });
 		Assert.Equal(PERSONALITY.DEFENSIVE, k.personality);
 		Assert.Equal(3, Entities.totalCats);
 		Assert.InRange(a.Of<EntityStats>().GetEntityStats().fullness, 63f, 64f);

@@ -161,9 +161,9 @@ public class SaveGameTests
 			EntityStatItem stats = cat.GetComponent<EntityStats>().GetEntityStats();
 			EntityStats flags = cat.GetComponent<EntityStats>();
 			Vector3 at = cat.transform.position;
-			return string.Format("{0} {1} ({2:F2}, {3:F2}) {4} {5} kitten {6} enemy {7}/{8} {9} {10:F2} {11:F2}", stats.name, cat.tag,
+			return string.Format("{0} {1} ({2:F2}, {3:F2}) {4} {5} kitten {6} enemy {7}/{8} {9} {10:F2} {11:F2} {12}", stats.name, cat.tag,
 				at.x, at.z, cat.transform.localScale.x, stats.personality, flags.isKitten,
-				flags.isEnemyCat, flags.isEnemy, stats.action, stats.fullness, stats.happiness);
+				flags.isEnemyCat, flags.isEnemy, stats.action, stats.fullness, stats.happiness, string.Join(",", stats.lifeEvents));
 		}));
 		return city;
 	}
@@ -186,6 +186,7 @@ public class SaveGameTests
 		Messenger<string, bool>.Broadcast("TaskCMoveCamera", "TaskCMoveCamera", true);
 		save.UnlockSegment(1, 0, true);
 		ScoreManager.SpendScore(3);
+		cats.m_entities[0].GetComponent<EntityStats>().AddLifeEvent(CAT_LIFE_EVENTS.ATTACK_WIN);
 		EntityStatItem kitten = cats.m_entities[0].GetComponent<EntityStats>().GetEntityStats();
 		kitten.name = "Pip Whiskerby";
 		kitten.kittenGrowthTimer = 500f;
