@@ -625,9 +625,11 @@ public class EntityStats : MonoBehaviour
 		//Get a link to the entity behaviour
 		m_entityBehaviour = GetComponent<EntityBehaviour>();
 		// A pooled cat left DEAD at the exit, perhaps as an enemy: it starts again with this spawn's
-		// flags, wandering, and its AI plans a new path.
+		// flags and none of the life events of the cat that left, wandering, and its AI plans a new
+		// path.
 		this.isEnemyCat = isEnemyCat;
 		this.isEnemy = isEnemy;
+		m_lifeEvents.Clear();
 		m_entityBehaviour.entityStatActions.Clear();
 		m_entityBehaviour.CatUserAction(ENTITY_STATE.WANDER);
 

@@ -238,6 +238,7 @@ public class CatTests
 		// on its way; a kitten that left comes back at full size.
 		Assert.Same(cat, CatCity.Spawn());
 		Assert.Equal("Selectable", cat.tag);
+		Assert.Empty(cat.Of<EntityStats>().GetEntityStats().lifeEvents);
 		Vector3 from = cat.transform.position;
 		Assert.True(CatCity.Until(() => cat.transform.position != from, 20));
 		Assert.Equal(ENTITY_STATE.WANDER, cat.State());
