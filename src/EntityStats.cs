@@ -477,22 +477,7 @@ public class EntityStats : MonoBehaviour
 						{
 							CAT_LIFE_EVENTS currentLifeEvent = lifeEvents[pos];
 							//Much better if we had dictionaries for lookups here :(
-							foreach(CatLifeEventItem catLifeEventValue in m_catLifeEventValues)
-							{
-								if(catLifeEventValue.catLifeEvent == currentLifeEvent)
-								{
-									m_baseAggressiveStat += catLifeEventValue.aggressiveStatMod;
-									m_baseGreedyStat += catLifeEventValue.greedyStatMod;
-									m_baseLazyStat += catLifeEventValue.lazyStatMod;
-									m_baseLoverStat += catLifeEventValue.loverStatMod;
-									
-									m_totalMaxAlertnessDonePercent += catLifeEventValue.tirenessMaxPercentMod;
-									m_totalMinAlertnessActionPercent += catLifeEventValue.tirednessMinPercentMod;
-									
-									m_totalMaxFullnessDonePercent += catLifeEventValue.fullnessMaxPercentMod;
-									m_totalMinFullnessActionPercent += catLifeEventValue.fullnessMinPercentMod;
-								}
-							}
+							ApplyLifeEventModifiers(currentLifeEvent);
 						}
 					}
 					else
@@ -501,22 +486,7 @@ public class EntityStats : MonoBehaviour
 						// table.
 						foreach(CAT_LIFE_EVENTS currentLifeEvent in lifeEvents)
 						{
-							foreach(CatLifeEventItem catLifeEventValue in m_catLifeEventValues)
-							{
-								if(catLifeEventValue.catLifeEvent == currentLifeEvent)
-								{
-									m_baseAggressiveStat += catLifeEventValue.aggressiveStatMod;
-									m_baseGreedyStat += catLifeEventValue.greedyStatMod;
-									m_baseLazyStat += catLifeEventValue.lazyStatMod;
-									m_baseLoverStat += catLifeEventValue.loverStatMod;
-									
-									m_totalMaxAlertnessDonePercent += catLifeEventValue.tirenessMaxPercentMod;
-									m_totalMinAlertnessActionPercent += catLifeEventValue.tirednessMinPercentMod;
-									
-									m_totalMaxFullnessDonePercent += catLifeEventValue.fullnessMaxPercentMod;
-									m_totalMinFullnessActionPercent += catLifeEventValue.fullnessMinPercentMod;
-								}
-							}
+							ApplyLifeEventModifiers(currentLifeEvent);
 						}
 					}
 
@@ -614,6 +584,29 @@ public class EntityStats : MonoBehaviour
 		}
 		
 		return success;
+	}
+
+	/// <summary>
+	/// Adds the modifier table's entry for one life event to the base stats and need percentages.
+	/// </summary>
+	void ApplyLifeEventModifiers(CAT_LIFE_EVENTS currentLifeEvent)
+	{
+		foreach(CatLifeEventItem catLifeEventValue in m_catLifeEventValues)
+		{
+			if(catLifeEventValue.catLifeEvent == currentLifeEvent)
+			{
+				m_baseAggressiveStat += catLifeEventValue.aggressiveStatMod;
+				m_baseGreedyStat += catLifeEventValue.greedyStatMod;
+				m_baseLazyStat += catLifeEventValue.lazyStatMod;
+				m_baseLoverStat += catLifeEventValue.loverStatMod;
+				
+				m_totalMaxAlertnessDonePercent += catLifeEventValue.tirenessMaxPercentMod;
+				m_totalMinAlertnessActionPercent += catLifeEventValue.tirednessMinPercentMod;
+				
+				m_totalMaxFullnessDonePercent += catLifeEventValue.fullnessMaxPercentMod;
+				m_totalMinFullnessActionPercent += catLifeEventValue.fullnessMinPercentMod;
+			}
+		}
 	}
 	
 	/// <summary>
