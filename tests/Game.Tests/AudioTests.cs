@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 4, audio: AudioManager music (BGM) and ambience (AFX) with fades, volumes, mute and
+/// Audio: AudioManager music (BGM) and ambience (AFX) with fades, volumes, mute and
 /// StopAll; the ambient zones (AmbientAudioTrigger); AudioSourceExtensions.
 /// </summary>
 public class AudioTests

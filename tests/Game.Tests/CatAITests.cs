@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 9, cat AI: AIController paths over the road tiles of the save, needs met on food and sleep
+/// Cat AI: AIController paths over the road tiles of the save, needs met on food and sleep
 /// tiles, mating, fights through CombatManager, and the walk out of the city (the U of CatCity).
 /// </summary>
 public class CatAITests

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10, cat commands: the radial selector, the radial menu of UIHud, the cat window and its stat
+/// Cat commands: the radial selector, the radial menu of UIHud, the cat window and its stat
 /// menu, over the city of CatCity.
 /// </summary>
 public class CatCommandTests

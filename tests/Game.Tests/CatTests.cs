@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 8, cats: EntityController spawning and city growth, EntityStats needs, happiness, personality,
+/// Cats: EntityController spawning and city growth, EntityStats needs, happiness, personality,
 /// passives, kittens and leaving, names from the NameBank. The shared city is CatCity below.
 /// </summary>
 public class CatTests
@@ -342,7 +342,7 @@ static class CatCity
 		GameObject rig = Inactive("CameraWrapper");
 		rig.tag = "CameraWrapper";
 		Rig = rig.AddComponent<CameraController>();
-		Rig.enabled = false; // the camera's own moves are job 15
+		Rig.enabled = false; // the camera's own moves are tested in HudCameraTests
 		GameObject cam = new GameObject("Main Camera");
 		cam.transform.SetParent(rig.transform, false);
 		cam.tag = "MainCamera";

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 17: the debug console (UILogging).</summary>
+/// <summary>The debug console (UILogging).</summary>
 public class ConsoleTests
 {
 	UILogging m_console;

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 15: UIHud, CameraController, CameraManager and the segments the camera keeps.</summary>
+/// <summary>UIHud, CameraController, CameraManager and the segments the camera keeps.</summary>
 public class HudCameraTests
 {
 	CameraController m_rig;

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 18, input and keys: InputManager contexts, GenericKeybindings, BlockComponentCallback and
+/// Input and keys: InputManager contexts, GenericKeybindings, BlockComponentCallback and
 /// the lite/full label of GameVersionUtility.
 /// </summary>
 public class InputTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 2, localisation: L10n over the packs shipped in src/Resources/Locale.
+/// Localisation: L10n over the packs shipped in src/Resources/Locale.
 /// </summary>
 public class LocaleTests
 {

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 6, the map (MapGenerator, MapSegment, SegmentRoadArrays, SegmentViewManager, GameObjectManager),
-/// and job 7, unlocking segments (SegmentUnlockManager, UISegmentUnlockItem, MapGenerator.SegmentUnlocked).
+/// The map (MapGenerator, MapSegment, SegmentRoadArrays, SegmentViewManager, GameObjectManager),
+/// and unlocking segments (SegmentUnlockManager, UISegmentUnlockItem, MapGenerator.SegmentUnlocked).
 /// </summary>
 public class MapTests
 {

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 14, dialogs and menu: GlobalMessageManager with its two UIGloabalMessaging dialogs, the
+/// Dialogs and menu: GlobalMessageManager with its two UIGloabalMessaging dialogs, the
 /// main menu's buttons (UIMenu) and the Menu scene (MainMenuManager).
 /// </summary>
 public class MenuTests

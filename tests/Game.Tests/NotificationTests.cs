@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 12, notifications: UINotifications over the shipped list (Resources "NormalNotificationHolder").
+/// Notifications: UINotifications over the shipped list (Resources "NormalNotificationHolder").
 /// </summary>
 public class NotificationTests
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 3, options: OptionsFile and the options menu (UIOptions) with live volume through AudioManager.
+/// Options: OptionsFile and the options menu (UIOptions) with live volume through AudioManager.
 /// </summary>
 public class OptionsTests
 {

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 5, the save game: SaveFile through the Main and Hud scenes GameManager opens (with the save and
-/// restore of tasks, job 11, and notifications, job 12), the loading screen and the AutoSaver.
+/// The save game: SaveFile through the Main and Hud scenes GameManager opens (with the save and
+/// restore of tasks and notifications), the loading screen and the AutoSaver.
 /// </summary>
 public class SaveGameTests
 {

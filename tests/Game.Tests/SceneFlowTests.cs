@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 1, start and scene flow: SceneManager.Start, OpenScene / CloseScene / CloseAllScenes with
+/// Start and scene flow: SceneManager.Start, OpenScene / CloseScene / CloseAllScenes with
 /// the loading scene and callbacks, over tiny scenes the host registers.
 /// </summary>
 public class SceneFlowTests

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 13: ScoreManager and UIScore.</summary>
+/// <summary>ScoreManager and UIScore.</summary>
 public class ScoreTests
 {
 	public ScoreTests()

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 11, tasks: TaskManager over the shipped task list (Resources "TaskHolder") and the task window.
+/// Tasks: TaskManager over the shipped task list (Resources "TaskHolder") and the task window.
 /// </summary>
 public class TaskTests
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 16: UITutorial, opened by the loading screen for a new city.</summary>
+/// <summary>UITutorial, opened by the loading screen for a new city.</summary>
 public class TutorialTests
 {
 	public TutorialTests()
