@@ -232,7 +232,7 @@ public class MapGenerator : MonoBehaviour {
     void PlacePark(MapSegment segmentRoot, WORLD_SET[][] segmentSet, double segmentX, double segmentZ, bool unlocked) {
         int x = 0;
         int z = 0;
-        int unavailableTally = 0;
+        int availableTally = 0;
 
         Vector3 parkDimensions = GetBuildingDimensions(parks[0]);
 
@@ -241,19 +241,19 @@ public class MapGenerator : MonoBehaviour {
                 int parkIndex = Random.Range(0, parks.Length);
 
                 // First check to see if the area is free and not a road
-                unavailableTally = 0;
+                availableTally = 0;
                 for (int m = 0; m < parkDimensions.x; m++) {
                     for (int l = 0; l < parkDimensions.z; l++) {
                         // The tally counts cells that are still free (anything but ROAD, PARK or
                         // NONE). The area is usable only when the tally equals the full park
                         // footprint.
                         if (segmentSet[i + m][j + l] != WORLD_SET.ROAD && segmentSet[i + m][j + l] != WORLD_SET.PARK && segmentSet[i + m][j + l] != WORLD_SET.NONE) {
-                            unavailableTally++;
+                            availableTally++;
                         }
                     }
                 }
 
-                if (unavailableTally == (parkDimensions.x * parkDimensions.z)) {
+                if (availableTally == (parkDimensions.x * parkDimensions.z)) {
                     x = i;
                     z = j;
                 
@@ -299,7 +299,7 @@ public class MapGenerator : MonoBehaviour {
                     // A cell blocks the warehouse if it is road, already claimed, or an unclaimed
                     // building cell whose own noise pick is not the warehouse set. This keeps
                     // warehouses inside areas where the noise agrees.
-                    if (segmentSet[m][n] == WORLD_SET.ROAD || ((int)segmentSet[m][n] == 0 && PickBuildingIndexFromSet(xPosition + m - i, zPosition + n - j, m_buildings.Length) != (int)BUILDING_SET.PASSIVELESS_BUILDING) ||
+                    if (segmentSet[m][n] == WORLD_SET.ROAD || (segmentSet[m][n] == WORLD_SET.BUILDINGS && PickBuildingIndexFromSet(xPosition + m - i, zPosition + n - j, m_buildings.Length) != (int)BUILDING_SET.PASSIVELESS_BUILDING) ||
                         segmentSet[m][n] == WORLD_SET.NONE ) {
                         fit = false; break;
                     }
@@ -331,7 +331,7 @@ public class MapGenerator : MonoBehaviour {
 	    // array.
 	    for (int i = 1; i < segmentSize - 1; i++) {
 	        for (int j = 1; j < segmentSize - 1; j++) {
-	            if ((int) segmentSet[i][j] == (int) WORLD_SET.ROAD) {
+	            if (segmentSet[i][j] == WORLD_SET.ROAD) {
 	                for (int m = -1; m <= 1; m++) {
 	                    for (int n = -1; n <= 1; n++) {
                             // Only the four edge neighbours pass this test; diagonals and the
@@ -399,20 +399,20 @@ public class MapGenerator : MonoBehaviour {
     /// diagonally adjacent.
     /// </summary>
     bool CanBuildingFit(WORLD_SET[][] segmentSet, Vector3 buildingDimensions, WORLD_SET typeSet,  int i, int j) {
-        int unavailabilityTally = 0;
+        int availableTally = 0;
         if (i + buildingDimensions.x < segmentSize - 1 && j + buildingDimensions.z < segmentSize - 1 && i > 0 &&
             segmentSet[i - 1][j + 1] != typeSet) {
 
             for (int m = 0; m < buildingDimensions.x; m++) {
                 for (int n = 0; n < buildingDimensions.z; n++) {
                     if (segmentSet[i + m][j + n] != WORLD_SET.ROAD && segmentSet[i + m][j + n] != WORLD_SET.NONE && segmentSet[i + m][j + n] != WORLD_SET.PARK) {
-                        unavailabilityTally++;
+                        availableTally++;
                     }
                 }
             }
             // Requiring a tally above zero rejects a zero-size footprint, which
             // GetBuildingDimensions returns when the size component is missing.
-            return unavailabilityTally == (buildingDimensions.x * buildingDimensions.z) && unavailabilityTally > 0;
+            return availableTally == (buildingDimensions.x * buildingDimensions.z) && availableTally > 0;
         }
         return false;
     }
@@ -495,15 +495,15 @@ public class MapGenerator : MonoBehaviour {
                     Debug.Log(segmentSet[i][j]);
                 }
 
-                switch ((int)segmentSet[i][j]) {
+                switch (segmentSet[i][j]) {
 
-                    case (int)WORLD_SET.BUILDINGS:
+                    case WORLD_SET.BUILDINGS:
                         colour = Color.white;
                         resource = MarkBuilding(segmentSet, xPosition, zPosition, i, j);
                         PlaceRooftopItem(segmentRoot, resource, (float)xPosition, (float)zPosition);
                         break;
 
-                    case (int)WORLD_SET.SHOPS:
+                    case WORLD_SET.SHOPS:
                         colour = Color.white;
 
                         int shopRandom = Random.Range(0, 101);
@@ -599,10 +599,10 @@ public class MapGenerator : MonoBehaviour {
 	                                    // rotated building still covers its reserved cells.
 	                                    if (rotation.y == 90) {
 		                                    xOffset = -buildingPosition.x;
-		                                    zOffset = (float) buildingPosition.x;
+		                                    zOffset = buildingPosition.x;
 	                                    } else if (rotation.y == 270) {
 		                                    xOffset = -buildingPosition.z;
-		                                    zOffset = (float)buildingPosition.z;
+		                                    zOffset = buildingPosition.z;
 	                                    }
                                     } else {
 	                                    // A POI that does not fit is replaced by one of the first
@@ -619,7 +619,7 @@ public class MapGenerator : MonoBehaviour {
                         }
                         break;
 
-                    case (int)WORLD_SET.ROAD:
+                    case WORLD_SET.ROAD:
                         colour = Color.white;
                         break;
 
@@ -633,13 +633,13 @@ public class MapGenerator : MonoBehaviour {
                     colour = Color.grey;
                 }
 
-                if (resource == null && (int) segmentSet[i][j] != (int) WORLD_SET.ROAD && (int) segmentSet[i][j] != (int) WORLD_SET.NONE && (int) segmentSet[i][j] != (int) WORLD_SET.PARK) {
+                if (resource == null && segmentSet[i][j] != WORLD_SET.ROAD && segmentSet[i][j] != WORLD_SET.NONE && segmentSet[i][j] != WORLD_SET.PARK) {
                     Debug.LogError("Blank map part: Segment (" + segmentX + ", " + segmentZ + ") Position: (" + i + ", " + j + ") Set: " + segmentSet[i][j]);
                 }
 
                 // NONE cells belong to a footprint already placed, and roads come from the single
                 // road prefab, so neither is instantiated per cell.
-                if ((int) segmentSet[i][j] != (int)WORLD_SET.NONE && (int)segmentSet[i][j] != (int)WORLD_SET.ROAD && resource != null) {
+                if (segmentSet[i][j] != WORLD_SET.NONE && segmentSet[i][j] != WORLD_SET.ROAD && resource != null) {
 	                InstantiateBlock(segmentRoot, (float)(segmentX * segmentSize) + i + xOffset, (float)(segmentZ * segmentSize) + j + zOffset, resource, colour, rotation);
                 }
             }
