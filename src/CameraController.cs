@@ -267,10 +267,9 @@ public class CameraController : MonoBehaviour {
         // rotation.
         if (m_isMoving || m_state == CAMERA_STATE.MAP) { return; }
 
-        int test = m_cameraRotationIndex;
         int nextIndex = 0;
 
-        nextIndex = test - 1;
+        nextIndex = m_cameraRotationIndex - 1;
         if (nextIndex < 0)
         {
             nextIndex = m_cameraRotations.Count - 1;
@@ -288,10 +287,9 @@ public class CameraController : MonoBehaviour {
     {
         if (m_isMoving || m_state == CAMERA_STATE.MAP) { return; }
 
-        int test = m_cameraRotationIndex;
         int nextIndex = 0;
 
-        nextIndex = test + 1;
+        nextIndex = m_cameraRotationIndex + 1;
         if (nextIndex >= m_cameraRotations.Count){
             nextIndex = 0;
         }

@@ -459,13 +459,13 @@ public class CameraManager : MonoBehaviour
 	void GameBoundsChanged()
 	{
 		// Equals 2 * TiersUnlocked: 1 tier gives 2, 3 tiers give 6.
-		int tiers = (SaveFile.Instance.TiersUnlocked - 1) * 2 + 2;
-		float halfWidth = (float)tiers * GameManager.s_MapGenerator.segmentSize * 1.5f;
+		int numberOfSegments = (SaveFile.Instance.TiersUnlocked - 1) * 2 + 2;
+		float newSize = (float)numberOfSegments * GameManager.s_MapGenerator.segmentSize * 1.5f;
 
 		Vector3 center = new Vector3(GameManager.s_MapGenerator.segmentSize / 2f, 0.0f, GameManager.s_MapGenerator.segmentSize / 2f);
-		// Bounds takes a full size, so the pivot can go halfWidth / 2 each way from center. With 1
+		// Bounds takes a full size, so the pivot can go newSize / 2 each way from center. With 1
 		// tier and segmentSize 10, the size is 30 and x runs from -10 to 20.
-		Vector3 size = new Vector3(halfWidth, 100.0f,halfWidth);
+		Vector3 size = new Vector3(newSize, 100.0f,newSize);
 
 		m_gameBounds = new Bounds(center, size);
 		Debug.Log("Bounds changed");
