@@ -284,22 +284,22 @@ public class AIController : MonoBehaviour {
 	/// </summary>
 	public List<RoadCoords> FillAvailableCoordsList(Vector3 coord) {
 		availableCoords.Clear();
-		foreach(RoadCoords list in SaveFile.Instance.roadCoordinates) {
-			if(list.roadCoords.x == coord.x ){
-				if(list.roadCoords.y == coord.y + 1 && list.unlocked){
-					availableCoords.Add(list);}
+		foreach(RoadCoords roadTile in SaveFile.Instance.roadCoordinates) {
+			if(roadTile.roadCoords.x == coord.x ){
+				if(roadTile.roadCoords.y == coord.y + 1 && roadTile.unlocked){
+					availableCoords.Add(roadTile);}
 			}		
-			if(list.roadCoords.x == coord.x) {
-				if(list.roadCoords.y == coord.y -1 && list.unlocked) {
-					availableCoords.Add(list);}
+			if(roadTile.roadCoords.x == coord.x) {
+				if(roadTile.roadCoords.y == coord.y -1 && roadTile.unlocked) {
+					availableCoords.Add(roadTile);}
 			}
-			if(list.roadCoords.x == coord.x -1) {
-				if(list.roadCoords.y == coord.y && list.unlocked) {
-					availableCoords.Add(list);}
+			if(roadTile.roadCoords.x == coord.x -1) {
+				if(roadTile.roadCoords.y == coord.y && roadTile.unlocked) {
+					availableCoords.Add(roadTile);}
 			}
-			if(list.roadCoords.x == coord.x + 1) {
-				if(list.roadCoords.y == coord.y && list.unlocked) {
-					availableCoords.Add(list);}
+			if(roadTile.roadCoords.x == coord.x + 1) {
+				if(roadTile.roadCoords.y == coord.y && roadTile.unlocked) {
+					availableCoords.Add(roadTile);}
 			}
 		}
 		return availableCoords;
@@ -314,12 +314,12 @@ public class AIController : MonoBehaviour {
 		// A new list is made rather than cleared, so MoveOnPath never sees a half-built list.
 		wayPoints = new List<Vector2>();
 		path.Clear();
-		foreach(RoadCoords list in SaveFile.Instance.roadCoordinates) {
-			if(list.roadCoords == roadCoord) {
-				startNode = list;
+		foreach(RoadCoords roadTile in SaveFile.Instance.roadCoordinates) {
+			if(roadTile.roadCoords == roadCoord) {
+				startNode = roadTile;
 			}
-			if(list.roadCoords == m_seekTargetVector) {
-				targetNode = list;
+			if(roadTile.roadCoords == m_seekTargetVector) {
+				targetNode = roadTile;
 			}
 		}
 		FindPath(startNode, targetNode);
@@ -521,19 +521,19 @@ public class AIController : MonoBehaviour {
 			
 			// Only the four orthogonal unlocked neighbours are expanded, so a path never moves
 			// diagonally.
-			foreach (RoadCoords list in FillAvailableCoordsList(currentNode.roadCoords)) {
-				if (closedSet.Contains(list)) {
+			foreach (RoadCoords neighbour in FillAvailableCoordsList(currentNode.roadCoords)) {
+				if (closedSet.Contains(neighbour)) {
 					continue;
 				}
-				int newCostToNode = currentNode.gCost + GetDistance(currentNode, list);
+				int newCostToNode = currentNode.gCost + GetDistance(currentNode, neighbour);
 				// An unvisited neighbour always gets costs assigned. A neighbour already in the
 				// open set is updated only when the new route is cheaper.
-				if (newCostToNode < list.gCost || !openSet.Contains(list)) {
-					list.gCost = newCostToNode;
-					list.hCost = GetDistance(list, targetNode);
-					list.parent = currentNode;
-					if (!openSet.Contains(list)){
-						openSet.Add(list);
+				if (newCostToNode < neighbour.gCost || !openSet.Contains(neighbour)) {
+					neighbour.gCost = newCostToNode;
+					neighbour.hCost = GetDistance(neighbour, targetNode);
+					neighbour.parent = currentNode;
+					if (!openSet.Contains(neighbour)){
+						openSet.Add(neighbour);
 					}
 				}
 			}
@@ -585,8 +585,8 @@ public class AIController : MonoBehaviour {
 
 		// Every VisualAid object in the scene is destroyed, including other cats' debug markers.
 		GameObject[] tempVisuals = GameObject.FindGameObjectsWithTag("VisualAid");
-		foreach(GameObject cat in tempVisuals) {
-			Destroy(cat);
+		foreach(GameObject tempVisual in tempVisuals) {
+			Destroy(tempVisual);
 		}
 
 		// prevPos and nextPos default to the tile itself at the ends. At the last tile nextPos is
