@@ -205,7 +205,7 @@ public class EntityController : MonoBehaviour {
 		newEntity.transform.rotation = m_catBase.transform.rotation;
 		newEntity.transform.parent = m_sceneRoot.transform;
 		
-		EntityStats entityStats = (EntityStats) newEntity.GetComponent<EntityStats>();
+		EntityStats entityStats = newEntity.GetComponent<EntityStats>();
 
 		entityStats.SetEntityStatsFromSave(stats);
 
@@ -244,9 +244,7 @@ public class EntityController : MonoBehaviour {
 			// Kittens are drawn at half scale, with the model lowered to keep it on the ground.
 			newEntity.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 
-			EntityStats stats1 = (EntityStats) newEntity.GetComponent<EntityStats>();
-			
-			stats1.model.transform.localPosition = new Vector3(0f, -0.45f, 0f);
+			entityStats.model.transform.localPosition = new Vector3(0f, -0.45f, 0f);
 		}
 		
 		m_entities.Add(newEntity);
@@ -303,7 +301,7 @@ public class EntityController : MonoBehaviour {
 		
 		if (type == ENTITY_SPAWN_TYPE.PARENT)
 		{
-			AIController tempAI = (AIController) parent1.GetComponent<AIController>();
+			AIController tempAI = parent1.GetComponent<AIController>();
 			
 			newEntity.transform.position = new Vector3(tempAI.roadCoord.x, 0.3f, tempAI.roadCoord.y);
 		}
@@ -315,7 +313,7 @@ public class EntityController : MonoBehaviour {
 		newEntity.transform.rotation = m_catBase.transform.rotation;
 		newEntity.transform.parent = m_sceneRoot.transform;
 		
-		EntityStats entityStats = (EntityStats) newEntity.GetComponent<EntityStats>();
+		EntityStats entityStats = newEntity.GetComponent<EntityStats>();
 		
 		switch (type)
 		{

@@ -142,7 +142,7 @@ public class EntityStats : MonoBehaviour
 		m_lifeEvents.Add(catLifeEvent);
 	}
 	
-	private SkinnedMeshRenderer material;
+	private SkinnedMeshRenderer m_skinnedMeshRenderer;
 	// Update is called once per frame
 	void Update ()
 	{
@@ -314,8 +314,8 @@ public class EntityStats : MonoBehaviour
 		// Enemies keep their own material and are not taken from the cat material pool.
 		if(! isEnemy)
 		{
-			material = GetComponentInChildren<SkinnedMeshRenderer>();
-			material.renderer.material = EntityController.Get().catMaterialPool[(int)m_catTexture];
+			m_skinnedMeshRenderer = GetComponentInChildren<SkinnedMeshRenderer>();
+			m_skinnedMeshRenderer.renderer.material = EntityController.Get().catMaterialPool[(int)m_catTexture];
 		}
 		m_catImage = (CAT_PORTRAIT)stats.image;
 		m_catName = stats.name;
@@ -651,7 +651,7 @@ public class EntityStats : MonoBehaviour
 		m_isAlive = true;
 		m_nextTickTime = Time.time + timePerTick;
 		
-		m_fullness = 100.0f;		
+		m_fullness = MAX_NEEDS_VALUE;		
 		
 		if(isEnemyCat == true)
 		{
@@ -665,7 +665,7 @@ public class EntityStats : MonoBehaviour
 		}
 		else
 		{
-			m_alertness = 100.0f;
+			m_alertness = MAX_NEEDS_VALUE;
 		}
 		
 		CalcHappiness();
@@ -878,8 +878,7 @@ public class EntityStats : MonoBehaviour
 			m_isAlive = false;
 			m_entityBehaviour.EntityDead();
 
-            string[] strVar = new string[] { GetName(), "their fullness level was too low!" };
-            UINotifications.Get().AddNotification(NormalNotificationEnum.CAT_LEFT, strVar);
+            UINotifications.Get().AddNotification(NormalNotificationEnum.CAT_LEFT, new string[] { GetName(), "their fullness level was too low!" });
 		}
 	}
 	
@@ -896,8 +895,7 @@ public class EntityStats : MonoBehaviour
 			m_isAlive = false;
 			m_entityBehaviour.EntityDead();
 
-            string[] strVar = new string[] { GetName(), "their energy level was too low!" };
-            UINotifications.Get().AddNotification(NormalNotificationEnum.CAT_LEFT, strVar);
+            UINotifications.Get().AddNotification(NormalNotificationEnum.CAT_LEFT, new string[] { GetName(), "their energy level was too low!" });
 		}
 	}
 	
@@ -1062,9 +1060,9 @@ public class EntityStats : MonoBehaviour
 	{
 		EntityController ec = EntityController.Get();
 		
-		if(material == null)
+		if(m_skinnedMeshRenderer == null)
 		{
-			material = GetComponentInChildren<SkinnedMeshRenderer>();
+			m_skinnedMeshRenderer = GetComponentInChildren<SkinnedMeshRenderer>();
 		}
 
 		//If both parents passed generate texture from parents
@@ -1079,14 +1077,14 @@ public class EntityStats : MonoBehaviour
 			//Activate first material
 			if(rand == 0)
 			{
-				material.renderer.material = ec.catMaterialPool[(int)parent1Stats.m_catTexture];
+				m_skinnedMeshRenderer.renderer.material = ec.catMaterialPool[(int)parent1Stats.m_catTexture];
 				m_catTexture = parent1Stats.m_catTexture;
 				
 				Debug.Log("Kitten Material (Parent1) = " + (int)parent1Stats.m_catTexture);
 			}
 			else
 			{
-				material.renderer.material = ec.catMaterialPool[(int)parent2Stats.m_catTexture];
+				m_skinnedMeshRenderer.renderer.material = ec.catMaterialPool[(int)parent2Stats.m_catTexture];
 				m_catTexture = parent2Stats.m_catTexture;
 				
 				Debug.Log("Kitten Material  (Parent2) = " + (int)parent2Stats.m_catTexture);
@@ -1112,7 +1110,7 @@ public class EntityStats : MonoBehaviour
 			
 			Debug.Log("Cat Material = " + rand);
 			
-			material.renderer.material = ec.catMaterialPool[rand];
+			m_skinnedMeshRenderer.renderer.material = ec.catMaterialPool[rand];
 			m_catTexture = (CAT_TEXTURE)rand;
 			m_catImage = (CAT_PORTRAIT)rand;
 		}
