@@ -150,9 +150,8 @@ public class L10n
         var fileSection = key + keySuffix;
         if (s_strings.ContainsKey(fileSection))
         {
-            const string value = "DescriptionMobile";
             return new KeyValuePair<string, string>(s_strings[fileSection]["Title"],
-                s_strings[fileSection][value]);
+                s_strings[fileSection]["DescriptionMobile"]);
         }
         return new KeyValuePair<string, string>();
     }
@@ -327,13 +326,13 @@ public class L10n
 
             foreach (string text in values)
             {
-                List<string> values2 = null;
-                var values3 = text.Split('\n');
+                List<string> variableNames = null;
+                var lines = text.Split('\n');
                 string keyVariablePattern = "\\(.+\\)";
-                string key = values3[0];
+                string key = lines[0];
                 // Each block needs a line after its key, or this index throws. A CRLF pack leaves
                 // '\r' on the line, which is trimmed as on the key.
-                string value = values3[1].TrimEnd('\r');
+                string value = lines[1].TrimEnd('\r');
 
                 var i = 0;
                 key = key.Trim('\r', ']');
@@ -343,13 +342,13 @@ public class L10n
                 {
                     // The pattern is greedy and spans from the first '(' to the last ')'.
                     // "[Greet(name, count)]" gives key "Greet" and variables "name" and "count".
-                    values2 = new List<string>(key.Substring(match.Index + 1, match.Length - 2).Split(','));
+                    variableNames = new List<string>(key.Substring(match.Index + 1, match.Length - 2).Split(','));
                     //Transform the key to not contain the variable names
                     key = key.Substring(0, match.Index);
 
-                    for (i = 0; i < values2.Count; i++)
+                    for (i = 0; i < variableNames.Count; i++)
                     {
-                        values2[i] = values2[i].Trim(' ');
+                        variableNames[i] = variableNames[i].Trim(' ');
                     }
                 }
 
@@ -357,12 +356,12 @@ public class L10n
                 if (value.Length > 0)
                 {
                     //If this is a key with variables replace the @variable with {i}
-                    if (values2 != null)
+                    if (variableNames != null)
                     {
 
                         i = 0;
 
-                        foreach (var variable in values2)
+                        foreach (var variable in variableNames)
                         {
                             // "@name has @count" becomes "{0} has {1}", so string.Format can fill
                             // it.
