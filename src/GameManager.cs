@@ -259,7 +259,7 @@ public class GameManager : Singleton<GameManager>{
 		// Close all in-game scenes and open menu scene
 		SceneManager.CloseAllScenes(delegate {
 			SceneManager.OpenScene(null, false, SCENES.Menu, SCENES.Messaging);
-		}, default(SCENES));
+		}, SCENES.DebugLogging);
 	}
 	
 	private static void Play() {

@@ -113,7 +113,7 @@ public class UIHud : UICore
     {
         m_compassState = SaveFile.Instance.compassState;
         // Each saved state is one quarter turn, so a state of 3 gives 270 degrees.
-        m_compassTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, (float)(m_compassState * 90)));
+        m_compassTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, m_compassState * 90));
     }
 
     private void ShowAutoSaveIcon()
@@ -164,7 +164,7 @@ public class UIHud : UICore
     //Uses script to control RadialMenu
     public void OpenRadialMenu(CatComponentCallback catComponent)
     {
-        if (m_RadialMenu != (GameObject)null)
+        if (m_RadialMenu != null)
         {
             var otherCatComponent = m_RadialMenu.GetComponent<UIRadialMenu>().GetCatComponent();
             if (otherCatComponent != catComponent)

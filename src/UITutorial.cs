@@ -101,7 +101,7 @@ public class UITutorial : UICore
             m_currentListPos = 0;
 
             // Fill is (position + 1) / count; with 4 items the first card shows 0.25.
-            progressImage.fillAmount = ( 1f / (float) m_currentListItems.Count ) * ( m_currentListPos + 1 );
+            progressImage.fillAmount = ( 1f / m_currentListItems.Count ) * ( m_currentListPos + 1 );
 
             holder.SetActive( true );
             m_open = true;
@@ -147,7 +147,7 @@ public class UITutorial : UICore
             SetTutorialItemInfo( m_currentListItems[ m_currentListPos ], 2, m_currentListPos );
             StartCoroutine( PlayUIAnimation( m_animator, "TutorialInfoItemNext" ) );
 
-            progressImage.fillAmount = ( 1f / (float) m_currentListItems.Count ) * ( m_currentListPos + 1 );
+            progressImage.fillAmount = ( 1f / m_currentListItems.Count ) * ( m_currentListPos + 1 );
         }
         else
         {
@@ -167,7 +167,7 @@ public class UITutorial : UICore
             SetTutorialItemInfo( m_currentListItems[ m_currentListPos + 1 ], 2, m_currentListPos + 1 );
             StartCoroutine( PlayUIAnimation( m_animator, "TutorialInfoItemBack" ) );
 
-            progressImage.fillAmount = ( 1f / (float) m_currentListItems.Count ) * ( m_currentListPos + 1 );
+            progressImage.fillAmount = ( 1f / m_currentListItems.Count ) * ( m_currentListPos + 1 );
 
             // Backup button appear until no previous items
             if( m_currentListPos == 0 )

@@ -144,8 +144,8 @@ namespace UnityEngine
 
 		public static void KeyDown(KeyCode key) { Input.Press(key, true); }
 		public static void KeyUp(KeyCode key) { Input.Press(key, false); }
-		public static void MouseDown(int button) { Input.Press((KeyCode)((int)KeyCode.Mouse0 + button), true); }
-		public static void MouseUp(int button) { Input.Press((KeyCode)((int)KeyCode.Mouse0 + button), false); }
+		public static void MouseDown(int button) { Input.Press(KeyCode.Mouse0 + button, true); }
+		public static void MouseUp(int button) { Input.Press(KeyCode.Mouse0 + button, false); }
 
 		public static Vector3 MousePosition
 		{
