@@ -175,14 +175,14 @@ public class TaskManager : MonoBehaviour {
     private bool HasTaskMetRequirements(Task task)
     {
         //loop thronw other tasks
-        foreach (Task requiredTasks in task.requiredTasksComplete)
+        foreach (Task requiredTask in task.requiredTasksComplete)
         {
-            foreach(Task loopTasks in allTasks.tasks)
+            foreach(Task otherTask in allTasks.tasks)
             {
-                if(requiredTasks.taskID == loopTasks.taskID)
+                if(requiredTask.taskID == otherTask.taskID)
                 {
                     //check whether its not done yet
-                    if (loopTasks.complete == false)
+                    if (otherTask.complete == false)
                         return false;
                 }
             }

@@ -174,8 +174,8 @@ public class UIOptions : UICore
     {
         // Volume changes play live while dragging; they are kept only if Apply saves them before
         // CloseOptionsMenu reverts.
-        float f = masterSlider.GetComponentsInChildren<Slider>(true)[0].value;
-        AudioManager.SetMasterVolume(f);
+        float volume = masterSlider.GetComponentsInChildren<Slider>(true)[0].value;
+        AudioManager.SetMasterVolume(volume);
     }
 
 
@@ -184,8 +184,8 @@ public class UIOptions : UICore
     /// </summary>
     public void AlterBGM()
     {
-        float f = bgmSlider.GetComponentsInChildren<Slider>(true)[0].value;
-        AudioManager.SetBGMVolume(f);
+        float volume = bgmSlider.GetComponentsInChildren<Slider>(true)[0].value;
+        AudioManager.SetBGMVolume(volume);
     }
 
 
@@ -194,8 +194,8 @@ public class UIOptions : UICore
     /// </summary>
     public void AlterSFX()
     {
-        float f = sfxSlider.GetComponentsInChildren<Slider>(true)[0].value;
-        AudioManager.SetSFXVolume(f);
+        float volume = sfxSlider.GetComponentsInChildren<Slider>(true)[0].value;
+        AudioManager.SetSFXVolume(volume);
     }
 
 
@@ -204,8 +204,8 @@ public class UIOptions : UICore
     /// </summary>
     public void ToggleMute()
     {
-        bool b = muteCheckbox.GetComponent<Toggle>().isOn;
-        AudioManager.SetMute(b);
+        bool muted = muteCheckbox.GetComponent<Toggle>().isOn;
+        AudioManager.SetMute(muted);
     }
 
     public void PreviousLocale()
